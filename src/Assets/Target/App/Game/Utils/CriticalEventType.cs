@@ -1,0 +1,13 @@
+namespace Assets.Target.App.Game.Utils
+{
+    /// <summary>
+    /// Powers of two, so values can be combined; 1 is not used.
+    /// </summary>
+    public enum CriticalEventType
+    {
+        None = 0,
+        Network = 2,
+        Module = 4,
+        BattleState = 8,
+    }
+}
