@@ -1,27 +1,13 @@
-using com.chameleon.DataAccess;
-using com.chameleon.logic;
 using com.chameleon.moba.entitys;
-using com.chameleon.moba.kits;
-using com.chameleon.moba.res;
-using com.chameleon.moba.utils;
-using com.chameleon.web.request;
 using System;
 using System.Collections.Generic;
 using CyneTra;
-using UT_FSM;
-using UT_Model;
 using UT_State;
-using UT_Tile;
 using UnityEngine;
 
 using behaviac;
 using Assets.Target.Common.Controllers;
-using Assets.Target.Common.Models;
 using Assets.Target.App.Game.Modules;
-using Assets.Target.App.Main.Logics;
-using Assets.Target.App.Main.Modules;
-using Assets.Target.App.Main.Configs;
-using Assets.Target.Common.Managers.Events;
 using UT_Data;
 
 /// <summary>
@@ -451,7 +437,7 @@ public class AIPlayer : behaviac.Agent
     {
         // Unbinds by the name set in Load and this agent's context id, so the engine drops this
         // instance.
-        Agent.UnbindInstance(this.GetName(), this.GetContextId());
+        behaviac.Agent.UnbindInstance(this.GetName(), this.GetContextId());
         if (this.mRole != null)
         {
             this.mRole.AIFree();

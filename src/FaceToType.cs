@@ -1,3 +1,4 @@
+namespace behaviac;
 /// <summary>
 /// Plain sequential values from 0 to 4, not bit flags.
 /// </summary>

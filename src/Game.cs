@@ -1,6 +1,5 @@
 using Assets.Target.App.Game.Modules;
 using Assets.Target.App.Game.Utils;
-using Assets.Target.App.Game.Views.UI;
 using com.chameleon.network;
 using UnityEngine;
 using UT_Config;

@@ -1,3 +1,4 @@
+namespace behaviac;
 /// <summary>
 /// Powers of two, so values can be ORed together; for example, Fire|Sneak is 3.
 /// </summary>

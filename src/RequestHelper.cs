@@ -1,7 +1,6 @@
 using UnityEngine;
 using CyneTra;
 using UT_Data;
-using UT_Facade;
 using com.chameleon.moba.entitys;
 using com.chameleon.network;
 using Assets.Target.App.Game.Modules;
@@ -13,7 +12,7 @@ public static class RequestHelper
     /// adjust is sent as is; in the shown callers 1 marks a speed change while walking and 2 marks
     /// a change during a move-fire or sneak skill.
     /// </summary>
-    public static void MoveForward(Role role, Vector2 position, Vector2 fwdMove, float speed, sbyte factionFactor, Vector2 fwdFace, int adjust)
+    public static void MoveForward(Role role, Vector2 position, Vector2 fwdMove, float speed, sbyte factionFactor, Vector2 fwdFace, int adjust = 0)
     {
         c2c_move c2cmove = new c2c_move();
         c2cmove.setPlayerid((int)role.id);

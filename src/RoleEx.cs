@@ -3,7 +3,6 @@ using CyneTra;
 using UT_Data;
 using UT_State;
 using com.chameleon.moba.entitys;
-using UT_Facade;
 using Assets.Target.App.Game.Modules;
 
 public static class RoleEx

@@ -1,3 +1,4 @@
+namespace behaviac;
 /// <summary>
 /// Combined members are bitwise ORs of the single ones: 3 = Empty|MySide, 7 = all three.
 /// </summary>

@@ -1,3 +1,4 @@
+namespace behaviac;
 /// <summary>
 /// Sequential values, not flags; 0 means no target.
 /// </summary>

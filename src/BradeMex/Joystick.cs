@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UT_UI;
 using UT_Utility;
 using CyneTra;
-using UT_Asset;
 using Assets.Target.App.Game.Utils;
 using uLua;
 
@@ -77,6 +76,9 @@ namespace BradeMex
 
         // 处理光晕事件
         private System.Action<GameObject, Vector2, bool> m_haloEvent = null;
+
+        // 触发事件
+        private System.Action<System.Action<float, float>> m_pressEvent = null;
 
         // 光晕
         private GameObject m_halo = null;
@@ -493,6 +495,9 @@ namespace BradeMex
             // 光晕事件
             m_haloEvent = haloEvent;
 
+            // 触发事件
+            m_pressEvent = pressEvent;
+
             // 透明度
             m_alpha = alpha;
 
@@ -615,6 +620,7 @@ namespace BradeMex
             // 如果控制器存在
             if (m_iController != null)
             {
+                if (m_pressEvent != null) m_pressEvent(PressKey);
                 // The controller is updated even while untouched, so a direction it still holds
                 // keeps being applied.
                 m_iController.OnUpdate(this, deltaTime);

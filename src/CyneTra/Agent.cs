@@ -1410,7 +1410,7 @@ namespace CyneTra
 		/// <summary>
 		/// 增加孩子
 		/// </summary>
-		public bool AddChild(Agent cChild, bool makeParent)
+		public bool AddChild(Agent cChild, bool makeParent = true)
 		{
 			// Children are unique by GameObject name, which is compared with the child's alias in
 			// FindChild.
@@ -1941,7 +1941,7 @@ namespace CyneTra
 			List<TAction> actions;
 			if (m_audios.TryGetValue(id, out actions))
 			{
-				for (int i = 0, count = actions.Count; i < count; ++i)
+				for (int i = actions.Count - 1; i >= 0; --i)
 				{
 					CancelAction(actions[i]);
 				}

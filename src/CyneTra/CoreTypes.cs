@@ -6,6 +6,7 @@ namespace CyneTra
     public enum BindType
     {
         alone,
+        local = alone,
         follow,
         track
     }

@@ -106,7 +106,7 @@ namespace CyneTra
         #region ----- [Public Action] -----
 
         //操作-启动
-        public virtual void Start(float limitTime, float runTime, bool isPause)
+        public virtual void Start(float limitTime, float runTime = 0, bool isPause = false)
         {
             m_limitTime = limitTime;
             // Clamped so a prefilled run time cannot exceed the limit; example: Start(3, 5, true)

@@ -351,10 +351,8 @@ namespace CyneTra
                     ushort uZ0 = Helper.Cell(zFrom);
                     ushort uX1 = Helper.Cell(xTo);
                     ushort uZ1 = Helper.Cell(zTo);
-                    // islets is indexed x * width + z. This assumes z < width, which holds when
-                    // the grid is square or the data uses that layout.
-                    int iFromID = m_grid.islets[uX0 * m_grid.width + uZ0];
-                    int iToID = m_grid.islets[uX1 * m_grid.width + uZ1];
+                    int iFromID = m_grid.islets[uZ0 * m_grid.width + uX0];
+                    int iToID = m_grid.islets[uZ1 * m_grid.width + uX1];
 
                     // Same islet means a plain walk. Otherwise the route must be chained through
                     // jump points.
@@ -808,8 +806,8 @@ namespace CyneTra
             {
                 // The islet ids of both jump endpoints are cached so route searches compare ints
                 // instead of looking up cells.
-                jp.fromID = m_grid.islets[jp.xFrom * m_grid.width + jp.zFrom];
-                jp.toID = m_grid.islets[jp.xTo * m_grid.width + jp.zTo];
+                jp.fromID = m_grid.islets[jp.zFrom * m_grid.width + jp.xFrom];
+                jp.toID = m_grid.islets[jp.zTo * m_grid.width + jp.xTo];
             }
 
             return true;

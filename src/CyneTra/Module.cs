@@ -98,7 +98,7 @@ namespace CyneTra
         /// <param name="active"></param>
         /// <typeparam name="T"></typeparam>
         /// <returns></returns>
-        public static T RegisterModule<T>(bool active) where T : Module, new()
+        public static T RegisterModule<T>(bool active = false) where T : Module, new()
         {
             Type module = typeof(T);
 

@@ -1,6 +1,5 @@
 using CyneTra;
 using UnityEngine;
-using UT_Extension;
 
 namespace CyneTra
 {

@@ -715,13 +715,13 @@ namespace CyneTra
         #endregion
 
         #region 虚拟按钮
-        public void MoveTouched(Vector2 forward, bool isTouched)
+        public void MoveTouched(Vector2 forward, bool isTouched = true)
         {
             m_moveForward = forward;
             m_moveTouched = isTouched;
         }
 
-        public void FireTouched(Vector2 forward, bool isTouched)
+        public void FireTouched(Vector2 forward, bool isTouched = true)
         {
             m_fireForward = forward;
             m_fireTouched = isTouched;

@@ -79,8 +79,8 @@ namespace CyneTra
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            // id is read after base.OnDestroy and comes from m_meta.
-            Map.Destroy(id);
+            // Maps are keyed by the grid id that OnLoadComplete switched to, not the scene id.
+            Map.Destroy(m_meta.grid);
         }
     }
 }

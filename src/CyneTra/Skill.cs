@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UT_Data;
-using UT_Entry;
 using UT_Config;
 using UT_Action;
 
@@ -157,7 +156,7 @@ namespace CyneTra
             int skillID;
             if (m_useSkill.TryGetValue(position, out skillID))
             {
-                DSkill skillData = TConfig.Data.Find<DSkill>(skillID);
+                DSkill skillData = UT_Config.Data.Find<DSkill>(skillID);
                 if (skillData != null)
                 {
                     // Indexer, not TryGetValue: a slot in m_useSkill with no matching m_comboTime

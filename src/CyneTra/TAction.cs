@@ -140,7 +140,7 @@ namespace CyneTra
 
         protected virtual void OnCreate(float limitTime)
         {
-            Start(limitTime, 0);
+            Start(limitTime, 0, true);
         }
 
         public virtual void OnBegin()

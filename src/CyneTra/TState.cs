@@ -1,7 +1,6 @@
 using UnityEngine;
 using UT_Action;
 using UT_Data;
-using UT_Entry;
 using UT_Utility;
 
 namespace CyneTra

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UT_Data;
-using UT_Entry;
 using UT_Utility;
 using uLua;
 using System.Reflection;

@@ -45,7 +45,7 @@ namespace CyneTra
         /// Only Window or its subclasses are accepted. An invalid type only logs an error, leaving
         /// bindWindow null and hasAsset false.
         /// </summary>
-        public WindowAttribute(System.Type bindWindow, bool hasAsset)
+        public WindowAttribute(System.Type bindWindow, bool hasAsset = true)
         {
             if (bindWindow == null)
             {

@@ -4,6 +4,7 @@ namespace UT_AI
 {
     public enum EKind
     {
+        None,
         Node,
         Tree,
         Stalk,

@@ -174,7 +174,7 @@ namespace UT_AI
 		/// </summary>
 		public bool Connect(Node target)
 		{
-			return target == m_node.AddChild(target);
+			return target == m_node.AddChild(target, true);
 		}
 
 		public void RenderLine(int index, Vector2 to)

@@ -276,7 +276,7 @@ namespace UT_AI
 			Type type = typeof(T);
 			if (type.IsArray)
 			{
-				
+				if (value != null) element.SetAttribute(key, string.Join(",", System.Linq.Enumerable.Cast<object>((System.Collections.IEnumerable)value)));
 			}
 			else
 			{

@@ -107,11 +107,13 @@ namespace UT_AI
         protected override void OnReset()
         {
             base.OnReset();
+            m_isPlay = false;
             m_runningList.Clear();
         }
 
         protected override void OnStart()
         {
+            m_isPlay = true;
             if(m_isChecked && childCount == 1)
             {
                 m_children[0].Start();

@@ -11,19 +11,6 @@ namespace UT_AI
     public abstract partial class NDecorator : Node
     {
         /// <summary>
-        /// Nothing in the shown code writes this field, so every decorator starts as a pre-check
-        /// run by Start; Check(false) in Notify only picks up decorators whose prepose is false.
-        /// </summary>
-        private bool m_prepose = true;
-        /// <summary>
-        /// 前置装饰。
-        /// </summary>
-        public bool prepose
-        {
-            get { return m_prepose; }
-        }
-
-        /// <summary>
         /// Redeclared abstract so each concrete decorator must set its status in OnStart;
         /// Node.Check reads that status right after Start and treats anything but Succeeded as a
         /// failed condition.

@@ -3,7 +3,7 @@ using System.Xml;
 namespace UT_AI
 {
     [ATag(EKind.Stalk)]
-    public abstract class NDecorator : Node
+    public abstract partial class NDecorator : Node
     {
         /// <summary>
         /// Defaults to true when the attribute is missing from the XML.

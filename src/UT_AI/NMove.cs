@@ -1,5 +1,4 @@
 using UnityEngine;
-using UT_Math;
 using UT_Utility;
 
 namespace UT_AI

@@ -40,7 +40,7 @@ namespace UT_AI
 		{
 			// Counts this start before comparing, so totalTime 3 gives Running on starts 1 and 2
 			// and Success on start 3; totalTime 0 or 1 succeeds on the first start.
-			m_status = (m_isForever || ++m_runTime < m_totalTime) ? EStatus.Running : EStatus.Success;
+			m_status = (m_isForever || ++m_runTime < m_totalTime) ? EStatus.Running : EStatus.Succeeded;
 		}
 
 		protected override bool OnProperty()

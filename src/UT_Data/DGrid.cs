@@ -7,6 +7,7 @@ using CyneTra;
 using UT_Utility;
 using VelleNo;
 using UT_Config;
+using FieldAttribute = UT_Config.FieldAttribute;
 
 namespace UT_Data
 {
@@ -83,9 +84,8 @@ namespace UT_Data
 
             for (int y = 0; y < height; ++y)
             {
-                // Eight cells are unpacked per byte, most significant bit first, so each row takes
-                // width/8 bytes when width is a multiple of 8; otherwise the last byte's extra
-                // bits spill into the next row's cells.
+                // Eight cells are unpacked per byte, most significant bit first; each row takes
+                // whole bytes and the padding bits past width are skipped.
                 for (int x = 0; x < width; )
                 {
                     int value = Convert.ToInt32(network.ReadByte());
@@ -93,7 +93,7 @@ namespace UT_Data
                     {
                         int flag = value & (1 << (8 - 1 - i));
                         // A set bit marks a blocked cell (1); a clear bit marks an open cell (0).
-                        blocks[y * width + x] = (byte)(flag > 0 ? 1 : 0);
+                        if (x < width) blocks[y * width + x] = (byte)(flag > 0 ? 1 : 0);
                         ++x;
                     }
                 }

@@ -252,7 +252,7 @@ namespace UT_Database
 
                 TableSql tableSql;
                 if (m_TableItems.TryGetValue(name, out itemList) && m_ResgiterTable.TryGetValue(name, out type) && m_TableSql.TryGetValue(name, out tableSql)) {
-                    var dataList = dbAdapter.Query(tableSql.m_sqlFetch);
+                    var dataList = dbAdapter.Query(tableSql.m_sqlFetch, null);
 
                     foreach (var data in dataList) {
                         table = CreateTable<T>(dbAdapter);
@@ -295,7 +295,7 @@ namespace UT_Database
                 if (!isExist()) {
                     TableSql tableSql;
                     if (m_TableSql.TryGetValue(m_tableName, out tableSql)) {
-                        m_dbAdapter.Execute(tableSql.m_sqlCreate);
+                        m_dbAdapter.Execute(tableSql.m_sqlCreate, null);
                     }
                 }
             }

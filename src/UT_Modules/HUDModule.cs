@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using CyneTra;
 using UT_Data;
 using BradeMex;
-using UT_Networking;
 using UT_Windows;
 
 namespace UT_Modules

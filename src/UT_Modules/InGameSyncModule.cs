@@ -2,14 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using CyneTra;
 using UT_Windows;
-using UT_Input;
 using BradeMex;
 using UT_Data;
-using UT_Extra;
 using UT_State;
 using com.chameleon.moba.entitys;
-using com.chameleon.game.data;
-using com.chameleon.moba.api.services;
 using com.chameleon.network;
 using com.chameleon.moba.data;
 using UT_Config;
@@ -182,7 +178,7 @@ namespace UT_Modules
 
 		public void CreateUser(MMO_User user)
 		{
-			int display = user.getDisplay();
+			int display = (int)user.getDisplay();
 			DProfession profession = Data.Find<DProfession>(display);
 
 			// Role ID is the server user ID; all later messages find the role by this ID.

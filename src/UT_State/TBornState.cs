@@ -58,7 +58,7 @@ namespace UT_State
             }
             #endregion
             #region HP
-            m_owner[ERole.MaxHP] = m_owner[ERole.HP];
+            m_owner[PT.MaxHp] = m_owner[PT.Hp];
             #endregion
             #region Action
             m_owner.PostAction(TDelay.Create(0f).SetBegin((_, isPlay, vargs) => { return m_owner.Play(PlayID.Wait, isPlay); }));

@@ -30,7 +30,7 @@ namespace UT_State
             if (m_owner.controlled)
             {
                 sbyte fortFactor = RoleEx.GetFactionFactorOnGround(m_owner);
-                RequestHelper.MoveStop(m_owner, m_owner.position, m_owner.forward, m_owner[ERole.MoveSpeed], fortFactor);
+                RequestHelper.MoveStop(m_owner, m_owner.position, m_owner.forward, m_owner[PT.MoveSpeed], fortFactor);
             }
         }
     }

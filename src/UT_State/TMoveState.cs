@@ -64,7 +64,7 @@ namespace UT_State
             if (m_owner.controlled)
             {
                 sbyte fortFactor = RoleEx.GetFactionFactorOnGround(m_owner);
-                RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[ERole.MoveSpeed], fortFactor, m_owner.forward);
+                RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[PT.MoveSpeed], fortFactor, m_owner.forward);
             }
             #endregion;
             if (m_owner.IsState<TMoveState>())
@@ -123,7 +123,7 @@ namespace UT_State
             }
             else
             {
-                float distance = m_owner[ERole.MoveSpeed] * deltaTime;
+                float distance = m_owner[PT.MoveSpeed] * deltaTime;
                 m_owner.MoveStep(m_fwdMove, distance);
             }
             base.OnUpdate(deltaTime);
@@ -143,7 +143,7 @@ namespace UT_State
         private void OnSynchronous(int id, float escapeTime)
         {
             sbyte fortFactor = RoleEx.GetFactionFactorOnGround(m_owner);
-            RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[ERole.MoveSpeed], fortFactor, m_owner.forward, 1);
+            RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[PT.MoveSpeed], fortFactor, m_owner.forward, 1);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace UT_State
 					}
 					else
 					{
-						m_mdlHUD.ShowBag(m_owner, false);
+						m_mdlHUD.ShowBag(m_owner, false, 0);
 					}
 				}
 				return false;

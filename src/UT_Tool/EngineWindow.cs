@@ -56,7 +56,7 @@ namespace UT_Tool
             }
            if (GUILayout.Button("喷涂", GUILayout.Height(height)))
             {
-                Responed<UT_Tool.PaintWindow>(10, "喷涂状态",
+                Responed<PaintWindow>(10, "喷涂状态",
                     250, 360);
             }
             if (GUILayout.Button("测试", GUILayout.Height(height)))

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UT_UI;
 using CyneTra;
-using Assets.ResourceManager.Scripts.Management;
 using UT_Utility;
 
 

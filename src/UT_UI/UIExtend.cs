@@ -244,7 +244,7 @@ namespace UT_UI
 		public static void RenderWindow()
 		{
 			bool menuOpened = false;
-			foreach (var pair in m_WindowMap)
+			foreach (var pair in new List<KeyValuePair<object, UIWindow>>(m_WindowMap))
 			{
 				// 已打开
 				if (pair.Value.m_isShow)

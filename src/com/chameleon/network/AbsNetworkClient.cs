@@ -11,25 +11,6 @@ using com.chameleon.moba.data;
 namespace com.chameleon.network
 {
     /// <summary>
-    /// None is the default value, so a new client starts disconnected.
-    /// </summary>
-    public enum NetworkClientState
-    {
-        None,
-        Connecting,
-        Connected,
-        Disconnecting
-    }
-
-    public enum UserLoginState
-    {
-        None,
-        LoginPending,
-        Logined,
-        LogoutPending
-    }
-
-    /// <summary>
     /// Subclasses implement the do* transport calls and report results through onConnected,
     /// onDisconnected, onLogin and onLogout. Those drive the state properties and raise the change
     /// events.

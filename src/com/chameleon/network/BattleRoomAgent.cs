@@ -334,7 +334,7 @@ namespace com.chameleon.network
                 mNetworkClient.login(Session.PlayerName);
                 
             }
-            else if (newState == NetworkClientState.Disconnected)
+            else if (newState == NetworkClientState.None)
             {
                 this.notifyLeave();
             }
@@ -348,7 +348,7 @@ namespace com.chameleon.network
                 mConfig.FactionMapping = mNetworkClient.DisplayFaction;
                 mNetworkClient.joinRoom();
             }
-            else if (newState == UserLoginState.NotLogin)
+            else if (newState == UserLoginState.None)
             {
                 this.notifyLeave();
             }
@@ -365,7 +365,7 @@ namespace com.chameleon.network
                 }
                 CriticalEvent.singleton.End(CriticalEventType.Network, "SFS connected");
             }
-            else if (newState == RoomState.Leaved)
+            else if (newState == RoomState.None)
             {
                 CriticalEvent.singleton.Begin(CriticalEventType.Network, "SFS disconnected");
                 this.notifyLeave();
@@ -402,9 +402,7 @@ namespace com.chameleon.network
                         SFSUser2EntityReader entityReader = new SFSUser2EntityReader(user);
                         mmoUser.read(entityReader);
                         mmoUser.IsMine = user.IsItMe;
-                        // The new entry is keyed by mmoUser.getId(), while lookups use id; these
-                        // have to match, or later Changed and Removed events will miss this user.
-                        this.mUserMap.Add(mmoUser.getId(), mmoUser);
+                        this.mUserMap.Add(id, mmoUser);
                         mmoUser.DisplayName = user.Name;
                         this.onMMOUserEntityChanged(mmoUser, EntityChangedEventType.Added);
                         // mPlayerSelf is set only when a user is first added; the Changed path

@@ -167,7 +167,7 @@ namespace Assets.Target.Common.Controllers
         public Vector2? GetNoneBlockPosAround(Role role, int min, int max)
         {
             List<Vector2> result = new List<Vector2>();
-            foreach(var delta in TileHelper.CreateTileAroundOffsetEnumrator(min, max))
+            foreach(Vector2 delta in TileHelper.CreateTileAroundOffsetEnumrator(min, max))
             {
                 if (Map.current.IsBlock(delta.x, delta.y))
                 {

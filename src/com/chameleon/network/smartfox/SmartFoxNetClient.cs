@@ -16,7 +16,6 @@ namespace com.chameleon.network.smartfox
 {
     using com.chameleon.network;
     using Assets.Target.App.Game.Network.SmartFox;
-    using UT_Facade;
 
     /// <summary>
     /// Wraps a SmartFox 2X connection: logs in, joins the single battle room named by the login

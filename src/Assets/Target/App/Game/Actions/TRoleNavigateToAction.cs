@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Target.App.Game.Datas;
-using Assets.Target.App.Game.Management;
 using Assets.Target.App.Game.Modules;
 using UT_Config;
 using CyneTra;
 using UT_Data;
 using UT_State;
-using UT_Util;
 using UnityEngine;
 
 namespace Assets.Target.App.Game.Actions

@@ -4,6 +4,7 @@ using Assets.Target.App.Game.Windows;
 using Assets.Target.App.Game.Utils;
 using com.chameleon.network;
 using com.chameleon.moba.entitys;
+using com.chameleon.moba.data;
 using BradeMex;
 using UT_Config;
 using CyneTra;
@@ -107,7 +108,7 @@ namespace Assets.Target.App.Game.Modules
             SceneHelper.SetMainLightEnable(false);
             Timer.KillAll();
             Module.UnRegisterModule<InGameSyncModule>();
-            Scene.Destroy();
+            Scene.Destroy(1);
         }
 
         public void beginMatch(int model, string playerName, int profession)

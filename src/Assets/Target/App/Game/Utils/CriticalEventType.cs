@@ -9,5 +9,8 @@ namespace Assets.Target.App.Game.Utils
         Network = 2,
         Module = 4,
         BattleState = 8,
+        GameEvent = 16,
+        Bag = 32,
+        HeroCard = 64,
     }
 }

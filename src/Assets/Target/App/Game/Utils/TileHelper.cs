@@ -28,10 +28,8 @@ namespace Assets.Target.App.Game.Utils
 				// The loop runs while |iY| <= mMax, so a negative mMin counts up through zero.
 				for (int iY = mMin; Mathf.Abs (iY) <= mMax; iY++) {
 					for (int iX = mMin; Mathf.Abs (iX) <= mMax; iX++) {
-						// Offsets are added cumulatively to one vector and the same vector is
-						// yielded each time.
-						curPos.x += (iX % 2 != 0) ? iX / 2 : -iX / 2;
-						curPos.y += (iY % 2 != 0) ? iY / 2 : -iY / 2;
+						curPos.x = (iX % 2 != 0) ? iX / 2 : -iX / 2;
+						curPos.y = (iY % 2 != 0) ? iY / 2 : -iY / 2;
 						yield return curPos;
 					}
 				}

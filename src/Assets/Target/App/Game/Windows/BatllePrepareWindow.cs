@@ -1,6 +1,4 @@
 using com.chameleon.moba.entitys;
-using com.chameleon.moba.protocol;
-using com.chameleon.moba.statemachine;
 using com.chameleon.network;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Assets.Target.App.Game.Modules;
 using com.chameleon.moba.entitys;
-using com.chameleon.moba.statemachine;
 using com.chameleon.network;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,7 @@
+namespace ClipperLib
+{
+    /// <summary>
+    /// A polygon vertex; BattleMapModule only names the type.
+    /// </summary>
+    public struct IntPoint { }
+}
