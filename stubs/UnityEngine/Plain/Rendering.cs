@@ -96,7 +96,7 @@ namespace UnityEngine
         public bool SetPass(int pass) { return true; }
     }
 
-    public enum MeshTopology { Triangles = 0, Lines = 3, LineStrip = 4 }
+    public enum MeshTopology { Triangles = 0, LineStrip = 4 }
 
     public class Mesh : Object
     {

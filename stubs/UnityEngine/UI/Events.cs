@@ -6,7 +6,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>Listeners in the order added; a clone starts with none (runtime listeners are not copied).</summary>
     public abstract class UnityEventBase
@@ -15,8 +14,6 @@ namespace UnityEngine.Events
         internal List<Delegate> Calls { get { return m_calls ?? (m_calls = new List<Delegate>()); } }
         protected void Add(Delegate d) { Calls.Add(d); }
         protected void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
-        public void RemoveAllListeners() { Calls.Clear(); }
-        public int GetListenerCount() { return Calls.Count; }
     }
 
     [Serializable]

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (IMGUI: GUI, GUILayout, GUIUtility, Event, GUIStyle, GUISkin): each control is recorded on the PlayerScreen, nothing is drawn.
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Ignore = 11 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Ignore = 11 }
 
     /// <summary>The input event of the current OnGUI pass, made from the frame's Input; mousePosition has its origin top left, local inside a window or area.</summary>
     public class Event
@@ -15,7 +15,7 @@ namespace UnityEngine
         public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter }
 
     public class GUIStyle
     {

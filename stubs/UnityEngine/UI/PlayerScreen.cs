@@ -186,9 +186,9 @@ namespace UnityEngine
             switch (c)
             {
                 case Text x: return "Text: " + Flat(x.text);
-                case InputField x: return "InputField: " + Flat(x.text) + (x.IsInteractable() ? "" : " (not interactable)");
+                case InputField x: return "InputField: " + Flat(x.text) + (x.interactable ? "" : " (not interactable)");
                 case Slider x: return "Slider: " + x.value.ToString("0.##", Inv);
-                case UI.Button x: return "Button" + (x.IsInteractable() ? "" : " (not interactable)");
+                case UI.Button x: return "Button" + (x.interactable ? "" : " (not interactable)");
                 case Image x: return "Image: " + (x.sprite == null ? "-" : x.sprite.name) + (x.fillAmount < 1f ? " fill " + x.fillAmount.ToString("0.##", Inv) : "");
                 case RawImage x: return "RawImage: " + (x.texture == null ? "-" : x.texture.name);
             }
@@ -209,7 +209,7 @@ namespace UnityEngine
                     else if (c.items != null)
                         for (int i = 0; i < c.items.Length; i++) if (exact ? c.items[i] == text : c.items[i].Contains(text)) { s_clicks[c.key] = i; return true; }
                 }
-            UI.Button button = Find<UI.Button>(text, x => x.IsInteractable());
+            UI.Button button = Find<UI.Button>(text, x => x.interactable);
             if (button == null) return false;
             Run(() => button.onClick.Invoke());
             return true;
@@ -224,7 +224,7 @@ namespace UnityEngine
                 s_typed[n] = text;
                 return true;
             }
-            InputField f = Find<InputField>(where, x => x.IsInteractable());
+            InputField f = Find<InputField>(where, x => x.interactable);
             if (f == null) return false;
             f.text = text;
             return true;
@@ -239,7 +239,7 @@ namespace UnityEngine
                 s_slid[n] = value;
                 return true;
             }
-            Slider s = Find<Slider>(where, x => x.IsInteractable());
+            Slider s = Find<Slider>(where, x => x.interactable);
             if (s == null) return false;
             s.value = value;
             return true;
@@ -272,7 +272,7 @@ namespace UnityEngine
             if (!s_held.TryGetValue(go, out PointerEventData e)) { e = Press(go); Send<IPointerDownHandler>(go, h => h.OnPointerDown(e)); }
             e.delta = new Vector2(dx, dy);
             e.position += e.delta;
-            if (!e.dragging) { e.dragging = true; e.pointerDrag = go; Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e)); }
+            if (!e.dragging) { e.dragging = true; Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e)); }
             return Send<IDragHandler>(go, h => h.OnDrag(e));
         }
 
@@ -297,7 +297,7 @@ namespace UnityEngine
             while (s_held.Values.Any(d => d.pointerId == id)) id++;
             RectTransform rt = go.transform as RectTransform;
             Vector2 p = RectTransformUtility.WorldToScreenPoint(Graphic.CameraOf(go.transform), rt == null ? go.transform.position : rt.TransformPoint(rt.rect.center));
-            var e = new PointerEventData(EventSystem.current) { pointerId = id, position = p, pressPosition = p, pointerPress = go };
+            var e = new PointerEventData(EventSystem.current) { pointerId = id, position = p };
             s_held[go] = e;
             return e;
         }

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
@@ -21,7 +21,6 @@ namespace UnityEngine
     public sealed class CanvasGroup : Component
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
     }
 
     public sealed class CanvasRenderer : Component { }
@@ -103,14 +102,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        /// <summary>interactable, and no CanvasGroup above it forbids interaction.</summary>
-        public bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>()) if (!g.interactable) return false;
-            return true;
-        }
     }
 
     public class Button : Selectable
@@ -127,9 +118,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
         float m_value;
-        public float value { get { return m_value; } set { m_value = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value { get { return m_value; } set { m_value = Mathf.Clamp01(value); } }
     }
 }
