@@ -320,10 +320,18 @@ namespace BradeMex
         }
 
         /// <summary>
-        /// This method has an empty body.
+        /// Saves the camera settings of each joystick's third-person controller (PlayerPrefs Camera_*).
         /// </summary>
         public static void Serialize()
         {
+            foreach (Joystick joystick in m_joysticks)
+            {
+                ThirdPerson third = joystick.GetController<ThirdPerson>();
+                if (third != null)
+                {
+                    third.Serialize();
+                }
+            }
         }
 
         // 刷新本地范围内的摇杆

@@ -34,8 +34,14 @@ namespace BradeMex
             float cameraSpeed, float yawDegree, float pitchDegree, float minPitch, float maxPitch,
             float distance, float minDistance, float maxDistance, float height )
         {
-            return new MoveController(smooth, rotateSpeed, cameraSpeed, yawDegree, pitchDegree, 
+            var controller = new MoveController(smooth, rotateSpeed, cameraSpeed, yawDegree, pitchDegree, 
                 minPitch, maxPitch, distance, minDistance, maxDistance, height) { m_jFire = jFire};
+            // the camera starts from the settings saved at the last quit (Joystick.Serialize)
+            if (PlayerPrefs.HasKey("Camera_m_Distance"))
+            {
+                controller.Deserialize();
+            }
+            return controller;
         }
 
         //关联焦点角色

@@ -791,11 +791,8 @@ namespace CyneTra
                 m_jpList = new List<DJump>();
             }
 
-            // m_tpList is only ever initialised empty here. Nothing in this class fills it.
-            if (m_tpList == null)
-            {
-                m_tpList = new List<DTranspoint>();
-            }
+            // every map's transpoints: FindTranspointList chains through other maps
+            m_tpList = UT_Config.Data.GetAll<DTranspoint>();
 
             // The grid must be loaded before islets, width and blocks are read below.
             m_grid.Load();

@@ -29,6 +29,8 @@ namespace UT_Modules
 			UT_Config.Data.Load<UT_Data.DSkill,UT_Config.XmlConfig>();
 			UT_Config.Data.Load<UT_Data.DScene,UT_Config.XmlConfig>();
 			UT_Config.Data.Load<UT_Data.DGrid,UT_Config.XmlConfig>();
+			UT_Config.Data.Load<UT_Data.DJump,UT_Config.XmlConfig>();
+			UT_Config.Data.Load<UT_Data.DTranspoint,UT_Config.XmlConfig>();
 			UT_Config.Data.Load<UT_Data.DColor,UT_Config.XmlConfig>();
 			UT_Config.Data.Load<UT_Data.DMotion,UT_Config.XmlConfig>();
 			UT_Config.Data.Load<UT_Data.DProfession,UT_Config.XmlConfig>();

@@ -29,6 +29,16 @@ namespace UT_Tool
                 Responed<BradeMex.ThirdPersionWindow>(2, "相机调试器", 
                     500, 320, BradeMex.Joystick.Find("JMove") );
             }
+            if (GUILayout.Button("模块", GUILayout.Height(height)))
+            {
+                Responed<UT_Tool.ModuleStateWindow>(3, "模块状态",
+                    250, 360 );
+            }
+            if (GUILayout.Button("剧情", GUILayout.Height(height)))
+            {
+                Responed<UT_Tool.PlotWindow>(4, "剧情编辑器",
+                    400, 360 );
+            }
             if (GUILayout.Button("状态", GUILayout.Height(height)))
             {
                 Responed<UT_Tool.StateWindow>(5, "状态监视器", 

@@ -169,6 +169,8 @@ public class MapEditor : AppBase
             Data.Load<UT_Data.DAsset, UT_Config.XmlConfig>();
             Data.Load<UT_Data.DScene, UT_Config.XmlConfig>();
             Data.Load<UT_Data.DGrid, UT_Config.XmlConfig>();
+            Data.Load<UT_Data.DJump, UT_Config.XmlConfig>();
+            Data.Load<UT_Data.DTranspoint, UT_Config.XmlConfig>();
             Data.Load<UT_Data.DMotion, UT_Config.XmlConfig>();
             Data.Load<UT_Data.DProfession, UT_Config.XmlConfig>();
         }

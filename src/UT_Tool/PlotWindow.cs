@@ -212,7 +212,7 @@ namespace UT_Tool
 
                 if (GUILayout.Button("关闭"))
                 {
-                    Hide(3);
+                    Hide();
                 }
             }
             GUILayout.EndHorizontal();

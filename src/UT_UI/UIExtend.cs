@@ -115,6 +115,19 @@ namespace UT_UI
 
 		public static void DrawBezier( Vector3 startPosition, Vector3 endPosition, Vector3 startTangent, Vector3 endTangent, Color color, Texture2D texture, float width )
 		{
+			// sampled cubic in GL lines (one pixel wide: texture and width are not drawn)
+			GL.Begin( GL.LINES );
+			GL.Color( color );
+			Vector3 last = startPosition;
+			for (int i = 1; i <= 20; ++i)
+			{
+				float t = i / 20f, u = 1f - t;
+				Vector3 pt = u * u * u * startPosition + 3f * u * u * t * startTangent + 3f * u * t * t * endTangent + t * t * t * endPosition;
+				GL.Vertex3( last.x, last.y, last.z );
+				GL.Vertex3( pt.x, pt.y, pt.z );
+				last = pt;
+			}
+			GL.End();
 		}
 
 		public static float FloatField( string label, float width, float value )
@@ -141,6 +154,12 @@ namespace UT_UI
 
 		public static float HorizontalSlider( string label, float width, float value, float min, float max )
 		{
+			GUILayout.BeginHorizontal();
+			if (!string.IsNullOrEmpty( label ))
+				GUILayout.Label( label, GUILayout.Width( width ) );
+
+			value = GUILayout.HorizontalSlider( value, min, max );
+			GUILayout.EndHorizontal();
 			return value;
 		}
 

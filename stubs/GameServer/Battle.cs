@@ -277,8 +277,7 @@ namespace GameServerStub
                         s.Player = AddPlayer(r, m.GetUtfString("u"), d.GetInt("role"), 0);
                         s.Player.Client = s;
                         s.Player.Uid = d.GetInt("gameuid");
-                        Send(s, Obj("c", "login", "u", UserObj(s.Player, s.Player.Vars), "z", Options.Zone,
-                            "d", Obj("room_id", r.Name, "displayFaction", r.Skin)));
+                        Send(s, Obj("c", "login", "u", UserObj(s.Player, s.Player.Vars), "d", Obj("room_id", r.Name, "displayFaction", r.Skin)));
                         Options.Log.WriteLine("battle: {0} logged in, {1} (model {2})", s.Player.Name, r.Name, model);
                     }
                     break;
@@ -293,7 +292,7 @@ namespace GameServerStub
                         break;
                     }
                     s.Joined = true;
-                    Send(s, Obj("c", "join", "id", r.Id, "n", r.Name));
+                    Send(s, Obj("c", "join"));
                     Send(s, Prox(r.Visible, new Player[0]));
                     Broadcast(r, Prox(new[] { s.Player }, new Player[0]), s);
                     if (r.Players.Count == r.Model * 2 && r.Visible.Count() == r.Players.Count) r.Phase = Phase.Loading;

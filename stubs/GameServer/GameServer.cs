@@ -20,7 +20,7 @@ namespace GameServerStub
         public int Model = 3;                            // team size when the login's model is not 1..9
         public float Wait = 2;                           // seconds a room takes more players before robots fill it
         public int Damage = 25;                          // life (of 100) lost per hit
-        public float[] Spawn = { 12, 12, 24, 24 };       // red x,z then blue x,z
+        public float[] Spawn = { 9, 15, 25, 15 };         // red x,z then blue x,z (open cells of map_001)
         public string Zone = "Moba";
         public TextWriter Log = Console.Out;
 

@@ -19,10 +19,7 @@ namespace Sfs2X.Entities.Data
         ISFSArray GetSFSArray(string key);
     }
 
-    public interface ISFSArray
-    {
-        int Size();
-    }
+    public interface ISFSArray { }
 
     /// <summary>Values keep their C# type; a getter of another type throws, a missing key gives the default.</summary>
     public class SFSObject : ISFSObject

@@ -9,8 +9,7 @@ namespace Sfs2X.Entities.Variables
     public class UserVariable
     {
         internal readonly object Value;
-        internal UserVariable(string name, object value) { Name = name; Value = value; }
-        public string Name { get; private set; }
+        internal UserVariable(object value) { Value = value; }
         public int GetIntValue() { return (int)Value; }
         public double GetDoubleValue() { return (double)Value; }
         public string GetStringValue() { return (string)Value; }
@@ -25,7 +24,7 @@ namespace Sfs2X.Entities.Variables
 
     public class MMOItemVariable : UserVariable, IMMOItemVariable
     {
-        internal MMOItemVariable(string name, object value) : base(name, value) { }
+        internal MMOItemVariable(object value) : base(value) { }
     }
 }
 
@@ -60,22 +59,13 @@ namespace Sfs2X.Entities
     {
         internal readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         internal readonly Dictionary<int, MMOItem> Items = new Dictionary<int, MMOItem>();
-        internal Room(int id, string name) { Id = id; Name = name; }
-        public int Id { get; private set; }
-        public string Name { get; private set; }
         public int UserCount { get { return Users.Count; } }
 
         /// <summary>Applies the variables of a wire entry ({id, n, v}); a null value deletes the variable.</summary>
-        internal static List<string> Merge<T>(Dictionary<string, T> vars, ISFSObject v, System.Func<string, object, T> make)
+        internal static void Merge<T>(Dictionary<string, T> vars, ISFSObject v, System.Func<object, T> make)
         {
-            var changed = new List<string>();
-            if (v != null)
-                foreach (var e in ((SFSObject)v).Items)
-                {
-                    if (e.Value == null) vars.Remove(e.Key); else vars[e.Key] = make(e.Key, e.Value);
-                    changed.Add(e.Key);
-                }
-            return changed;
+            foreach (var e in ((SFSObject)v).Items)
+                if (e.Value == null) vars.Remove(e.Key); else vars[e.Key] = make(e.Value);
         }
     }
 }

@@ -261,7 +261,6 @@ namespace Sfs2X
             {
                 mLog.Info("connect failed: " + ex.Message);
                 inner.Items["success"] = false;
-                inner.PutUtfString("errorMessage", ex.Message);
                 mInbox.Enqueue(inner);
                 return;
             }
@@ -319,26 +318,24 @@ namespace Sfs2X
 
         Room CurrentRoom { get { return JoinedRooms.Count > 0 ? JoinedRooms[0] : null; } }
 
-        User ToUser(ISFSObject o, List<string> changed = null)
+        User ToUser(ISFSObject o)
         {
             int id = o.GetInt("id");
             User u = null;
             if (mMe != null && mMe.Id == id) u = mMe;
             else if (CurrentRoom != null) CurrentRoom.Users.TryGetValue(id, out u);
             if (u == null) u = new User(id, o.GetUtfString("n"), false);
-            var names = Room.Merge(u.Vars, o.GetSFSObject("v"), (k, v) => new Entities.Variables.UserVariable(k, v));
-            if (changed != null) changed.AddRange(names);
+            Room.Merge(u.Vars, o.GetSFSObject("v"), v => new Entities.Variables.UserVariable(v));
             return u;
         }
 
-        MMOItem ToItem(ISFSObject o, List<string> changed = null)
+        MMOItem ToItem(ISFSObject o)
         {
             int id = o.GetInt("id");
             MMOItem it = null;
             if (CurrentRoom != null) CurrentRoom.Items.TryGetValue(id, out it);
             if (it == null) it = new MMOItem(id);
-            var names = Room.Merge(it.Vars, o.GetSFSObject("v"), (k, v) => new Entities.Variables.MMOItemVariable(k, v));
-            if (changed != null) changed.AddRange(names);
+            Room.Merge(it.Vars, o.GetSFSObject("v"), v => new Entities.Variables.MMOItemVariable(v));
             return it;
         }
 
@@ -348,7 +345,7 @@ namespace Sfs2X
             switch (m.GetUtfString("c"))
             {
                 case "conn":
-                    Raise(SFSEvent.CONNECTION, "success", m.Items["success"], "errorMessage", m.GetUtfString("errorMessage"));
+                    Raise(SFSEvent.CONNECTION, "success", m.Items["success"]);
                     break;
                 case "lost":
                     EnableLagMonitor(false);
@@ -361,7 +358,7 @@ namespace Sfs2X
                     var me = m.GetSFSObject("u");
                     mMe = new User(me.GetInt("id"), me.GetUtfString("n"), true);
                     ToUser(me);
-                    Raise(SFSEvent.LOGIN, "user", mMe, "data", m.GetSFSObject("d"), "zone", m.GetUtfString("z"));
+                    Raise(SFSEvent.LOGIN, "user", mMe, "data", m.GetSFSObject("d"));
                     break;
                 case "loginerr":
                     Raise(SFSEvent.LOGIN_ERROR, "errorMessage", m.GetUtfString("m"));
@@ -373,16 +370,15 @@ namespace Sfs2X
                     break;
                 case "join":
                     JoinedRooms.Clear();
-                    room = new Room(m.GetInt("id"), m.GetUtfString("n"));
-                    JoinedRooms.Add(room);
-                    Raise(SFSEvent.ROOM_JOIN, "room", room);
+                    JoinedRooms.Add(new Room());
+                    Raise(SFSEvent.ROOM_JOIN);
                     break;
                 case "joinerr":
                     Raise(SFSEvent.ROOM_JOIN_ERROR, "errorMessage", m.GetUtfString("m"));
                     break;
                 case "exit":
                     JoinedRooms.Remove(room);
-                    Raise(SFSEvent.USER_EXIT_ROOM, "user", mMe, "room", room);
+                    Raise(SFSEvent.USER_EXIT_ROOM, "user", mMe);
                     break;
                 case "prox":
                     {
@@ -405,28 +401,20 @@ namespace Sfs2X
                         a = (SFSArray)m.GetSFSArray("ai");
                         for (int i = 0; i < a.Size(); i++) { var it = ToItem(a.GetSFSObject(i)); room.Items[it.Id] = it; addedItems.Add(it); }
                         Raise(SFSEvent.PROXIMITY_LIST_UPDATE, "addedUsers", addedUsers, "removedUsers", removedUsers,
-                            "addedItems", addedItems, "removedItems", removedItems, "room", room);
+                            "addedItems", addedItems, "removedItems", removedItems);
                     }
                     break;
                 case "uvars":
-                    {
-                        var changed = new List<string>();
-                        var u = ToUser(m.GetSFSObject("u"), changed);
-                        Raise(SFSEvent.USER_VARIABLES_UPDATE, "user", u, "changedVars", changed);
-                    }
+                    Raise(SFSEvent.USER_VARIABLES_UPDATE, "user", ToUser(m.GetSFSObject("u")));
                     break;
                 case "ivars":
-                    {
-                        var changed = new List<string>();
-                        var it = ToItem(m.GetSFSObject("i"), changed);
-                        Raise(SFSEvent.MMOITEM_VARIABLES_UPDATE, "mmoItem", it, "changedVars", changed, "room", room);
-                    }
+                    Raise(SFSEvent.MMOITEM_VARIABLES_UPDATE, "mmoItem", ToItem(m.GetSFSObject("i")));
                     break;
                 case "ext":
                     Raise(SFSEvent.EXTENSION_RESPONSE, "cmd", m.GetUtfString("cmd"), "params", m.GetSFSObject("p"));
                     break;
                 case "pub":
-                    Raise(SFSEvent.PUBLIC_MESSAGE, "message", m.GetUtfString("m"), "params", m.GetSFSObject("p"), "room", room);
+                    Raise(SFSEvent.PUBLIC_MESSAGE, "message", m.GetUtfString("m"), "params", m.GetSFSObject("p"));
                     break;
                 case "pong":
                     Raise(SFSEvent.PING_PONG, "lagValue", (int)(mClock.ElapsedMilliseconds - m.GetLong("t")));
