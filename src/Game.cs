@@ -48,6 +48,11 @@ public class Game : AppBase
     public static Material LineMaterial;
 
     /// <summary>
+    /// HTTP游戏服务地址
+    /// </summary>
+    public string httpEndpoint = "http://203.0.113.10:8881/www/json.php";
+
+    /// <summary>
     /// 初始实例
     /// </summary>
     /// <param name="isUpdate"></param>
@@ -69,6 +74,7 @@ public class Game : AppBase
 
         //注册引擎调试窗口
         UIWindow.RegisterWindow<EngineWindow>(1, "引擎窗体", 200, 400);
+        Assets.Target.App.Game.Network.Http.HttpClient.singleton.Endpoint = httpEndpoint;
         // Windows are registered before base init runs, so window id 1 exists before anything the
         // base starts can use it.
         base.OnInitInstance(isUpdate);

@@ -117,6 +117,7 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_onEnabled, m_started;
         internal Action[] m_messages;
+        internal System.Reflection.MethodInfo[] m_methods;
         public bool useGUILayout { get; set; } = true;
         public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.Invoke(this, methodName, time, repeatRate); }

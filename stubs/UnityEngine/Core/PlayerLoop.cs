@@ -42,7 +42,7 @@ namespace UnityEngine
             }
             return null;
         }
-        internal static bool Has(MonoBehaviour mb, Msg msg) { return Methods(mb.GetType())[(int)msg] != null; }
+        internal static bool Has(MonoBehaviour mb, Msg msg) { return (mb.m_methods ?? (mb.m_methods = Methods(mb.GetType())))[(int)msg] != null; }
         /// <summary>Sends a message; an exception is logged as Unity logs it and the caller goes on.</summary>
         internal static void Send(MonoBehaviour mb, Msg msg)
         {
@@ -50,8 +50,8 @@ namespace UnityEngine
             Action a = mb.m_messages[(int)msg];
             if (a == null)
             {
-                MethodInfo m = Methods(mb.GetType())[(int)msg];
-                if (m == null) return;
+                if (!Has(mb, msg)) return;
+                MethodInfo m = mb.m_methods[(int)msg];
                 a = m.ReturnType == typeof(void) ? (Action)m.CreateDelegate(typeof(Action), mb) : () => m.Invoke(mb, null);
                 mb.m_messages[(int)msg] = a;
             }
