@@ -15,6 +15,8 @@ static class Program
         var player = new StandInPlayer(Console.Out);
         player.Start(typeof(Game).Assembly, components, sets.ToArray());
         player.RunAll(Console.In);
+        // Threads the program left running (sockets) must not keep the process alive.
+        Environment.Exit(0);
         return 0;
     }
 }

@@ -177,6 +177,12 @@ namespace UT_AI
 		/// </summary>
 		public void Render()
 		{
+			foreach (Variable variable in m_variables)
+			{
+				UnityEngine.GUILayout.BeginHorizontal();
+				variable.Render();
+				UnityEngine.GUILayout.EndHorizontal();
+			}
 		}
 
 		void OnVariable(object args)

@@ -770,13 +770,16 @@ namespace UT_AI
         public void SelectProperty<P>(string text, float width, string key, Action<object> selector) where P : Variable
         {
             GUILayout.BeginHorizontal();
-            // P must carry ATypeAttribute, or type is null and the next label throws. The selector
-            // is not called here.
+            // P must carry ATypeAttribute, or type is null and the next label throws. A click hands
+            // the selector the next variable of type P on the blackboard.
             ATypeAttribute type = Helper.GetAttribute<ATypeAttribute>(typeof(P), false);
             GUILayout.Label(text, GUILayout.Width(width));
             GUILayout.Label(type.typename, GUILayout.Width(50));
             if (GUILayout.Button(key))
             {
+                List<Variable> list = GetProperty<P>();
+                if (list.Count > 0)
+                    selector(list[(list.FindIndex((v) => v.key == key) + 1) % list.Count].key);
             }
             GUILayout.EndHorizontal();
         }

@@ -19,13 +19,13 @@ namespace UT_Tool
         {
             base.OnCreate(args);
             Table.Register();
+        }
 
-            // uint.Parse throws on a non-numeric port field; this runs in OnCreate, outside the
-            // try below.
+        // The adapter is built from the fields as they are when a button is pressed.
+        MySqlAdapter Connect()
+        {
             uint port = uint.Parse(m_AdapterData[1, 1]);
-            // The adapter is built once from the defaults; later text-field edits in OnRender
-            // never reach it.
-            m_Adapter = new MySqlAdapter(m_AdapterData[0, 1], port, m_AdapterData[2, 1], m_AdapterData[3, 1], m_AdapterData[4, 1]);
+            return m_Adapter = new MySqlAdapter(m_AdapterData[0, 1], port, m_AdapterData[2, 1], m_AdapterData[3, 1], m_AdapterData[4, 1]);
         }
 
         protected override void OnRender(int nID)
@@ -44,11 +44,11 @@ namespace UT_Tool
             {
                 if (GUILayout.Button("导入"))
                 {
-                    UT_Config.Data.ToTable<DScene>(m_Adapter);
+                    UT_Config.Data.ToTable<DScene>(Connect());
                 }
                 if (GUILayout.Button("导出"))
                 {
-                    Table.ToData<TGrid, XmlConfig>(m_Adapter);
+                    Table.ToData<TGrid, XmlConfig>(Connect());
                 }
             }
             catch (Exception e)

@@ -194,7 +194,7 @@ namespace UT_Tool
                 {
                     // On desktop, Process.Start on a folder path opens it in the system file
                     // browser.
-                    System.Diagnostics.Process.Start(logFolder);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(logFolder) { UseShellExecute = true });
                 }
 
                 if (GUILayout.Button("<color=#ff00ff>关闭</color>"))

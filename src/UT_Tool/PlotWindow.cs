@@ -148,6 +148,7 @@ namespace UT_Tool
 
                         string fname = string.Format("{0}{1}Plot.lua", m_plotFolder, m_newPlot);
                         // WriteAllLines creates the file or overwrites one already there.
+                        Directory.CreateDirectory(m_plotFolder);
                         File.WriteAllLines(fname, m_lineList.ToArray());
                         m_actionList.Add(m_newPlot);
                         // Clears the input so the field is empty on the next pass.
@@ -206,7 +207,7 @@ namespace UT_Tool
                 {
                     if (Directory.Exists(m_plotFolder))
                     {
-                        System.Diagnostics.Process.Start(m_plotFolder);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(m_plotFolder) { UseShellExecute = true });
                     }
                 }
 

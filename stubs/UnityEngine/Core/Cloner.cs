@@ -94,7 +94,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return SerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
-            return t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
+            return t.IsSerializable && !t.IsGenericType && !t.IsAbstract && t != typeof(object) && !typeof(Delegate).IsAssignableFrom(t);
         }
         static object Copy(object v, object existing, Dictionary<object, object> map, bool engine)
         {
@@ -105,14 +105,14 @@ namespace UnityEngine
             if (v is Array a)
             {
                 Type et = t.GetElementType();
-                if (typeof(Delegate).IsAssignableFrom(et)) return existing;
+                if (typeof(Delegate).IsAssignableFrom(et)) return existing ?? Array.CreateInstance(et, 0);
                 Array n = Array.CreateInstance(et, a.Length);
                 for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), null, map, engine), i);
                 return n;
             }
             if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
-                if (typeof(Delegate).IsAssignableFrom(t.GetGenericArguments()[0])) return existing;
+                if (typeof(Delegate).IsAssignableFrom(t.GetGenericArguments()[0])) return existing ?? Activator.CreateInstance(t);
                 var n = (IList)Activator.CreateInstance(t);
                 foreach (object e in l) n.Add(Copy(e, null, map, engine));
                 return n;

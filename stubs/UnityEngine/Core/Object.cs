@@ -20,7 +20,6 @@ namespace UnityEngine
             get { return this is Component c && c.m_gameObject != null ? c.m_gameObject.m_name : m_name; }
             set { if (this is Component c && c.m_gameObject != null) c.m_gameObject.m_name = value; else m_name = value; }
         }
-        public int GetInstanceID() { return m_id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && m_destroyed); }
         public override int GetHashCode() { return m_id; }
@@ -74,7 +73,6 @@ namespace UnityEngine
 
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
     public enum Space { World, Self }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -118,12 +116,6 @@ namespace UnityEngine
         internal bool m_awoken, m_onEnabled, m_started;
         internal Action[] m_messages;
         internal System.Reflection.MethodInfo[] m_methods;
-        public bool useGUILayout { get; set; } = true;
-        public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class GameObject : Object
@@ -174,6 +166,7 @@ namespace UnityEngine
             if (required) foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
+            if (type.IsInstanceOfType(m_transform)) return m_transform;
             var c = (Component)Activator.CreateInstance(type, true);
             if (c is Transform nt)
             {
@@ -221,7 +214,6 @@ namespace UnityEngine
                 if (go.activeInHierarchy && (name.Contains('/') ? go.m_transform.Path().EndsWith(name.TrimStart('/')) : go.name == name)) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return s_scene.Where(g => g.activeInHierarchy && g.m_tag == tag).ToArray(); }
 
         /// <summary>A GameObject with a MeshFilter, a MeshRenderer (and a collider in Unity) of the given shape.</summary>

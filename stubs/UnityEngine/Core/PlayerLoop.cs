@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (the player loop: MonoBehaviour messages, frames, destroy, invoke, main-thread context): not Unity.
+// Stand-in for the Unity engine (the player loop: MonoBehaviour messages, frames, destroy, main-thread context): not Unity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,13 +14,10 @@ namespace UnityEngine
         static readonly Dictionary<Type, MethodInfo[]> s_methods = new Dictionary<Type, MethodInfo[]>();
         internal static readonly List<MonoBehaviour> s_live = new List<MonoBehaviour>();
         internal static readonly List<Tuple<Object, float>> s_pendingDestroy = new List<Tuple<Object, float>>();
-        static readonly List<Invocation> s_invokes = new List<Invocation>();
         internal static int s_building;
         internal static MainThreadContext s_context = new MainThreadContext();
         internal static Thread s_mainThread = Thread.CurrentThread;
         internal static bool s_quitRequested;
-
-        class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
 
         static MethodInfo[] Methods(Type type)
         {
@@ -89,7 +86,7 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb)) return;
             if (mb.m_onEnabled) { mb.m_onEnabled = false; Send(mb, Msg.OnDisable); }
-            if (destroy && mb.m_awoken) { Send(mb, Msg.OnDestroy); s_live.Remove(mb); CancelInvoke(mb, null); }
+            if (destroy && mb.m_awoken) { Send(mb, Msg.OnDestroy); s_live.Remove(mb); }
         }
 
         static bool Runs(MonoBehaviour mb) { return !mb.m_destroyed && mb.m_onEnabled; }
@@ -117,7 +114,6 @@ namespace UnityEngine
             Time.s_inFixed = false;
             StartPass();
             Pass(Msg.Update);
-            RunInvokes();
             s_context.Pump();
             Pass(Msg.LateUpdate);
             ProcessDestroy();
@@ -140,27 +136,6 @@ namespace UnityEngine
             foreach (var p in due) if (p.Item1) p.Item1.DestroyNow();
         }
 
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            s_invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-        {
-            s_invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
-        }
-        static void RunInvokes()
-        {
-            foreach (Invocation i in s_invokes.ToArray())
-            {
-                if (i.at > Time.time || !s_invokes.Contains(i)) continue;
-                if (i.repeat >= 0f) i.at += Math.Max(i.repeat, 1e-5f); else s_invokes.Remove(i);
-                if (!i.target) { s_invokes.Remove(i); continue; }
-                MethodInfo m = FindMethod(i.target.GetType(), i.method);
-                try { m?.Invoke(i.target, null); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException, i.target); }
-            }
-        }
-
         /// <summary>OnApplicationQuit to every live behaviour, then every scene object is destroyed.</summary>
         internal static void Quit()
         {
@@ -176,8 +151,8 @@ namespace UnityEngine
             GameObject.s_scene.Clear();
             s_live.Clear();
             lock (s_pendingDestroy) s_pendingDestroy.Clear();
-            s_invokes.Clear();
             s_building = 0;
+            Object.assetMode = 0;
             s_quitRequested = false;
             s_context = new MainThreadContext();
         }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float deltaTime { get { return s_inFixed ? fixedDeltaTime : s_deltaTime; } }
         public static float unscaledDeltaTime { get; private set; } = FrameLength;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float fixedTime { get { return time; } }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
@@ -28,9 +27,9 @@ namespace UnityEngine
             frameCount++;
             s_deltaTime = FrameLength * timeScale;
             unscaledDeltaTime = FrameLength;
-            time += s_deltaTime; unscaledTime += FrameLength; realtimeSinceStartup += FrameLength;
+            time += s_deltaTime; realtimeSinceStartup += FrameLength;
         }
-        internal static void Reset() { frameCount = 0; time = unscaledTime = realtimeSinceStartup = 0f; timeScale = 1f; fixedDeltaTime = 0.02f; s_inFixed = false; }
+        internal static void Reset() { frameCount = 0; time = realtimeSinceStartup = 0f; timeScale = 1f; fixedDeltaTime = 0.02f; s_inFixed = false; }
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -40,13 +39,10 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
@@ -125,12 +121,10 @@ namespace UnityEngine
         public static string identifier { get { return "com.DefaultCompany.Assembly-CSharp"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isMobilePlatform { get { return false; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         /// <summary>The player quits after the current frame.</summary>
         public static void Quit() { PlayerLoop.s_quitRequested = true; }
     }
@@ -161,11 +155,11 @@ namespace UnityEngine
         }
         public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); Save(); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + kv.Value)); }
         internal static void Reload() { s_values = null; }
     }
 
+    [Serializable]
     public struct LayerMask
     {
         // Unity's built-in layers and the layers the project's assets and code name.
@@ -175,8 +169,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) { return m.m_mask; }
         public static implicit operator LayerMask(int i) { return new LayerMask { m_mask = i }; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_layers, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_layers.Length ? s_layers[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

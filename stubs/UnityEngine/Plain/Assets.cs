@@ -10,7 +10,8 @@
 // Leading blanks are ignored (indent at will); blank lines and lines starting with '#' are skipped.
 // VALUE: strings as written ("\n" = new line); numbers with '.'; true/false; enum names; Vector2/3/4, Color, Rect as
 // "1,2,3"; arrays and lists as "a; b; c"; null; "@X" = the node at path X of this prefab (as GameObject, Transform or the
-// component of the member's type on it), else the asset named X in this bundle.
+// component of the member's type on it), else the asset named X in this bundle; a struct or serializable class (a list
+// item too) as its fields "F=VALUE G=VALUE" (space-separated, no blanks inside a VALUE).
 // RuntimeAnimatorController: "states = NAME LENGTH [loop]; ..." in order, "parameters = NAME; ..." (bool parameters).
 // AudioClip/AnimationClip: "length = SECONDS". Texture2D/RenderTexture: "width = 256", "height = 256". Sprite: "texture = @X".
 // Prefabs are assets: outside the scene, no message runs on them; Object.Instantiate makes live clones.
@@ -126,6 +127,17 @@ namespace UnityEngine
                 Array a = Array.CreateInstance(e, items.Length);
                 for (int i = 0; i < items.Length; i++) a.SetValue(Parse(items[i], e, nodes, assets, where), i);
                 return t.IsArray ? a : Activator.CreateInstance(t, a);
+            }
+            if (v.Contains('=') && !typeof(Object).IsAssignableFrom(t))
+            {
+                object o = Activator.CreateInstance(t, true);
+                foreach (string kv in v.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string[] p = kv.Split('=', 2);
+                    FieldInfo fi = t.GetField(p[0], Members) ?? throw new FormatException(where + ": " + t.Name + " has no field " + p[0]);
+                    fi.SetValue(o, Parse(p.Length > 1 ? p[1] : "", fi.FieldType, nodes, assets, where));
+                }
+                return o;
             }
             if (v.StartsWith("@"))
             {

@@ -118,10 +118,26 @@ namespace UnityEngine
     public static class GL
     {
         public const int LINES = 1, QUADS = 7;
-        public static void Begin(int mode) { }
+        // What the last frame drew: lines and quads counted by colour (a named Color or its hex).
+        static readonly SortedDictionary<string, int> s_drawn = new SortedDictionary<string, int>();
+        static int s_mode, s_vertices, s_frame = -1;
+        static string s_color = "white";
+        public static void Begin(int mode) { s_mode = mode; s_vertices = 0; }
         public static void End() { }
-        public static void Color(Color c) { }
-        public static void Vertex3(float x, float y, float z) { }
+        public static void Color(Color c)
+        {
+            s_color = typeof(Color).GetProperties().FirstOrDefault(p => p.PropertyType == typeof(Color) && c.Equals(p.GetValue(null)))?.Name
+                ?? string.Format("#{0:X2}{1:X2}{2:X2}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
+        }
+        public static void Vertex3(float x, float y, float z)
+        {
+            if (++s_vertices % (s_mode == QUADS ? 4 : 2) != 0) return;
+            if (s_frame != Time.frameCount) { s_frame = Time.frameCount; s_drawn.Clear(); }
+            string k = (s_mode == QUADS ? "quads " : "lines ") + s_color;
+            s_drawn[k] = s_drawn.TryGetValue(k, out int n) ? n + 1 : 1;
+        }
+        /// <summary>One line for the screen dump, e.g. "GL: lines green 380, lines red 40, quads grey 12"; null when the last frame drew nothing.</summary>
+        internal static string Summary() { return s_frame != Time.frameCount || s_drawn.Count == 0 ? null : "GL: " + string.Join(", ", s_drawn.Select(kv => kv.Key + " " + kv.Value)); }
     }
 
     public static class Gizmos

@@ -154,6 +154,7 @@ namespace UnityEngine
                 cur = group;
                 if (c.kind != "window") sb.Append("    ").AppendLine(Line(c));
             }
+            if (GL.Summary() is string gl) sb.AppendLine(gl);
             sb.Append("uGUI:\n");
             foreach (GameObject go in GameObject.s_scene.ToArray()) if (go.transform.parent == null) UGui(go.transform, false, sb);
             return sb.ToString();
