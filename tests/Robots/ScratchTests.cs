@@ -24,7 +24,7 @@ namespace Tests.Robots
             using (var server = Servers.Start(duration: 300, respawn: 1))
             {
                 var player = new StandInPlayer(log);
-                player.Start(typeof(Game).Assembly, new[] { "Game", "CyneTra.AdjustManuallyStarter" }, "useLua=false", "useRemote=false", "httpEndpoint=" + server.Endpoint, "cfgURL=" + server.CdnUrl);
+                player.Start(typeof(global::Game).Assembly, new[] { "Game", "CyneTra.AdjustManuallyStarter" }, "useLua=false", "useRemote=false", "httpEndpoint=" + server.Endpoint, "cfgURL=" + server.CdnUrl);
                 o.WriteLine("login " + player.Until("btn_fight", 3000));
                 player.Run("click btn_fight");
                 o.WriteLine("battle " + player.Until("ImageTimerBg/Text  Text: 0", 20000));
