@@ -84,8 +84,8 @@ namespace UT_AI
             {
                 m_Chances = new float[count];
                 SameChance();
-                InitReadyList();
             }
+            InitReadyList();
         }
 
         // 随机索引

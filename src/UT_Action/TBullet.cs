@@ -40,10 +40,10 @@ namespace UT_Action
 
                 m_agent.SetColor(m_color);
                 
-                m_move(m_agent);//move音效要放在这里，否则还可以进行调整
-
                 m_agent.MoveTo(m_p);
                 m_agent.Forward(m_v);
+
+                m_move(m_agent);//move音效要放在这里，否则还可以进行调整
             }
         }
         public override void OnUpdate(float deltaTime)

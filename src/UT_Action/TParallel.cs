@@ -72,8 +72,6 @@ namespace UT_Action
 
 		public override void RunWithTarget(Agent target)
 		{
-			base.RunWithTarget(target);
-
 			foreach (var action in m_actionList)
 			{
 				action.RunWithTarget(target);
@@ -83,6 +81,8 @@ namespace UT_Action
 					m_limitTime = action.duration;
 				}
 			}
+			// After the children: with the duration still 0 the base would begin and end at once.
+			base.RunWithTarget(target);
 		}
 
 		public override bool IsTarget<T>()

@@ -9,6 +9,7 @@ namespace UT_Action
 		protected float m_fDelta;
 
 		protected float m_fAngle;
+		private float m_lastProgress;
 
 		public TRotateBy()
 		{ }
@@ -29,14 +30,23 @@ namespace UT_Action
 			// Total angle is degrees per second times the limit time; e.g. 90 per second over 2
 			// seconds is 180.
 			m_fAngle = m_fDelta * m_limitTime;
+			m_lastProgress = 0;
         }
 
         public override void OnUpdate(float deltaTime)
         {
-			// The interpolated angle is computed and dropped, so no rotation reaches the target
-			// and the base update is not called.
-			Mathf.Lerp(0, m_fAngle, this.progress);
+			// Turns by the share of the angle since the last update; the base update is not called.
+			float progress = this.progress;
+			m_Target.Rotate(m_v3Axis, m_fAngle * (progress - m_lastProgress));
+			m_lastProgress = progress;
         }
+
+		public override void OnEnd()
+		{
+			base.OnEnd();
+			m_Target.Rotate(m_v3Axis, m_fAngle * (1 - m_lastProgress));
+			m_lastProgress = 1.0f;
+		}
 
 		public override TAction Reverse()
 		{

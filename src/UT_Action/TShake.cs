@@ -51,8 +51,6 @@ namespace UT_Action
 
         public override void OnUpdate(float deltaTime)
         {
-            // Strength is set to 1 on every update, replacing the value given at creation.
-            m_strength = 1;
             float localPassTime = passTime;
             if (localPassTime > m_delay)
             {

@@ -339,8 +339,7 @@ namespace UT_MapEditor
 
         public bool Import(int id)
         {
-            // Always reads config grid 2017, whatever id is passed in.
-            DGrid olddata = UT_Config.Data.Find<DGrid>(2017);
+            DGrid olddata = UT_Config.Data.Find<DGrid>(id);
             olddata.Load();
             m_editData.FromData(olddata);
             m_editData.blocks = olddata.blocks;

@@ -111,6 +111,8 @@ public class MapEditor : AppBase
             Role.CreateAsync<Role>(1987, 2, 4, 5, 6, 0, (target, args) =>
             {
                 target[0] = 5;
+                // 先播放待机动作,移动状态才有正在播放的动作
+                target.Play(PlayID.Idle, true);
                 var movectrl = BradeMex.MoveController.Create(m_jFire, false, 100, 20, -35, 130, 120, 200, 7.8f, 1f, 9f, 1.29f);
                 var firectrl = BradeMex.FireController.Create(m_jMove, 10);
                 movectrl.AttachRole(m_jMove, target);
@@ -585,6 +587,7 @@ namespace UT_Tool
 
         //摇杆的相机调整功能
         bool m_isShowJoystick = false;
+        int m_lastEditIndex = 0;                // 上次处理的阻挡点编辑状态
         public static bool EditState = false;
 
         /// <summary>
@@ -655,10 +658,10 @@ namespace UT_Tool
                             GUILayout.BeginHorizontal();
                             GUILayout.Label("<color=#88ff55>控制器</color>", GUILayout.Width(40));
                             int ret = UIHelper.Radio(GridEditIndex, m_editList, 1, 100, null);
-                            // Work happens only when the radio choice changes. Choosing Apply
-                            // saves the editor and the grid, then applies the map; switching to
-                            // Set or Clean takes the applied map back off.
-                            if (ret != GridEditIndex)
+                            // Work happens only when the choice changes, by the radio or by
+                            // Q/E/F6. Choosing Apply saves the editor and the grid, then applies
+                            // the map; switching to Set or Clean takes the applied map back off.
+                            if (ret != m_lastEditIndex)
                             {
                                 if ((int)BlockEditorState.Apply == ret)
                                 {
@@ -671,7 +674,7 @@ namespace UT_Tool
                                     CyneTra.Map.Unapply();
                                 }
                             }
-                            GridEditIndex = ret;
+                            GridEditIndex = m_lastEditIndex = ret;
                             GUILayout.EndHorizontal();
 
                             GUILayout.BeginHorizontal();
@@ -711,8 +714,8 @@ namespace UT_Tool
                             }
                             if (GUILayout.Button("导入"))
                             {
-                                // 2017 is passed through to the editor's Import as given.
-                                if (true == e.Import(2017))
+                                // 导入配置中同一标识的地图
+                                if (true == e.Import(mapGrid.id))
                                 {
                                     MessageBox.Show("<color=#22ff22>导入成功</color>");
                                 }

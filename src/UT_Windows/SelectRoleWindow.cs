@@ -128,6 +128,8 @@ namespace UT_Windows
             // change between shows.
             SetText("layer_name/txt_name", string.Format("Player{0}", HttpClient.singleton.Session.UserId));
             SetText("layer_trophy/txt_trophy", string.Format("{0}", HttpClient.singleton.Session.Points));
+            // The window comes back from the cache after a battle with the button still turned off.
+            SetFightButtonEnable(true);
             
             if (BattleRoomAgent.singleton.Session.Profession != (int)Assets.Target.App.Game.Network.Protocol.Types.Profession.NORMAL)
             {

@@ -143,6 +143,7 @@ namespace Assets.Target.App.Game.Modules
 
         protected void reportConnectFailed()
         {
+            mWindow.setLoginButtonsEnable(true);
             // If no alert module is loaded, nothing is shown and there is no retry path.
             AlertModule alertDialog = FindModule<AlertModule>();
 

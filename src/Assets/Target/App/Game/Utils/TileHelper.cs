@@ -19,7 +19,7 @@ namespace Assets.Target.App.Game.Utils
 				// Bounds are doubled so the odd and even steps of the loop counter alternate
 				// signs.
 				mMin = min * 2;
-				mMax = max * 2;
+				mMax = max * 2 + 1;
 			}
 
 			public IEnumerator GetEnumerator ()

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using CyneTra;
+using UnityEngine;
+using UT_Action;
+using Xunit;
+
+namespace Tests.Library
+{
+    /// <summary>Map.Locate over data/Config (map_001: a ground islet and a platform reached by jump 1; transpoint 1 to map_002).</summary>
+    public class MapRoutingTests
+    {
+        static bool loaded;
+        /// <summary>A fresh world; the map tables loaded once (as GameModule.OnLoad does) from the repository's data/.</summary>
+        internal static StandInPlayer Player()
+        {
+            Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
+            var player = new StandInPlayer(TextWriter.Null);
+            if (loaded) return player;
+            loaded = true;
+            Resource.isPersistent = true;
+            UT_Config.Data.Register();
+            UT_Config.Data.Load<UT_Data.DGrid, UT_Config.XmlConfig>();
+            UT_Config.Data.Load<UT_Data.DJump, UT_Config.XmlConfig>();
+            UT_Config.Data.Load<UT_Data.DTranspoint, UT_Config.XmlConfig>();
+            UT_Config.Data.Load<UT_Data.DScene, UT_Config.XmlConfig>();
+            return player;
+        }
+        /// <summary>Runs frames with the agent manager's update, as AppBase does, until the agent's queue is done.</summary>
+        internal static int Run(StandInPlayer player, Agent agent, int max = 1000)
+        {
+            int n = 0;
+            do { player.Frames(1); Singleton<Manager<Agent>>.singleton.Update(Time.deltaTime); n++; } while (agent.GetRunAction<TAction>() != null && n < max);
+            return n;
+        }
+
+        [Fact]
+        public void LocateWalksJumpsAndSwitchesMaps()
+        {
+            StandInPlayer player = Player();
+            Map map = Map.Create(1);
+            List<TAction> route = map.Locate(10f, 5f, 5f, 40f, 35f, 1, true);
+            Assert.Equal(new[] { typeof(TPath), typeof(TJumpTo), typeof(TPath) }, route.ConvertAll(a => a.GetType()).ToArray());
+
+            Agent agent = Agent.CreateEmpty("walker", null, true);
+            agent.PostAction(route.ToArray());
+            Assert.InRange(Run(player, agent), 100, 999);
+            Assert.True(Vector2.Distance(new Vector2(40f, 35f), agent.position) < 0.01f, agent.position.ToString());
+
+            // Same islet: one walk around the wall at x=17.
+            route = map.Locate(10f, 10f, 15f, 25f, 15f, 1, true);
+            Assert.Single(route);
+            Assert.IsType<TPath>(route[0]);
+
+            // The platform back to map 2: down by jump 2, walk to transpoint 1, switch, walk on map_002.
+            route = map.Locate(10f, 40f, 35f, 15f, 3f, 2, true);
+            Assert.Equal(new[] { typeof(TPath), typeof(TJumpTo), typeof(TPath), typeof(TSwitch), typeof(TPath) }, route.ConvertAll(a => a.GetType()).ToArray());
+            Assert.Equal(1, ((TSwitch)route[3]).mapFrom);
+            agent.Destroy();
+        }
+    }
+}
