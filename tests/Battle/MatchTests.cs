@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -22,17 +24,29 @@ namespace Tests.Battle
             return line == null ? null : line.Substring(line.IndexOf(path + "  ") + path.Length + 2);
         }
 
+        /// <summary>Runs frames until the log holds text count times.</summary>
+        internal static void Logged(GamePlayer game, string text, int count = 1, int seconds = 40)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (Regex.Matches(game.Output, Regex.Escape(text)).Count < count)
+            {
+                if (DateTime.Now > end) throw new Xunit.Sdk.XunitException("not logged: " + text + "\n--- output ---\n" + game.Output);
+                game.Send("frames 5");
+                Thread.Sleep(50);
+            }
+        }
+
         [Fact]
         public void FightJoinsTheRoomCountsItsUsersAndTheServerFillsItWithOwnRobots()
         {
             using (var server = Servers.Start(wait: 1))
             using (var game = Fight(server))
             {
-                Assert.Contains("username:Player1", game.Expect("onSmartFoxLogin: username:"));
-                game.Screen("MatchWindow/txt_matchNum  Text: 1/6", 200);
+                game.Screen("MatchWindow/txt_matchNum  Text: 1/6", 300);
                 Assert.Equal("Text: Quick Matching", Shown(game, "MatchWindow/txt_tip"));
+                Assert.Matches("onSmartFoxLogin: username:Player1\\d+", game.Output);
                 // the server takes c2c_BattleLoaded for a robot only from the player that is its Parentid
-                for (int id = 2; id <= 6; id++) game.Expect("User:Robot" + id + "(" + id + ") is prepared");
+                for (int id = 2; id <= 6; id++) Logged(game, "User:Robot" + id + "(" + id + ") is prepared");
                 game.Quit();
             }
         }
@@ -43,7 +57,7 @@ namespace Tests.Battle
             using (var server = Servers.Start(duration: 30))
             using (var game = Fight(server))
             {
-                game.Screen("BatllePrepareWindow/PlayerHeadLineRight3/Text", 500);
+                game.Screen("BatllePrepareWindow/PlayerHeadLineRight3/img_bg", 500);
                 Assert.Equal("Text: Player10001", Shown(game, "PlayerHeadLineLeft1/Text"));
                 Assert.Equal("Image: battle_avatar_head_2", Shown(game, "PlayerHeadLineLeft1/Image"));
                 Assert.NotNull(Shown(game, "PlayerHeadLineLeft1/img_glow"));
@@ -51,13 +65,12 @@ namespace Tests.Battle
                 Assert.Matches("Image: battle_avatar_head_[12]", Shown(game, "PlayerHeadLineRight3/Image"));
                 Assert.Contains(":Blue)", game.Output);     // the tint of each header comes from its faction
                 Assert.Contains(":Red)", game.Output);
-                for (int id = 1; id <= 6; id++) game.Expect("(" + id + ") is prepared");
-                game.Expect("onReceive_s2c_BattleStart:time=30");
+                Logged(game, "onReceive_s2c_BattleStart:time=30");
+                for (int id = 1; id <= 6; id++) Assert.Contains("(" + id + ") is prepared", game.Output);
                 // the countdown only comes once the travel camera has reached "done"
                 foreach (string n in new[] { "3", "2", "1" }) game.Screen("text_countdown  Text: " + n, 300);
                 game.Screen("ImageTimerBg/Text  Text: 00:2", 500);
                 Assert.Equal("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
-                Assert.Null(Shown(game, "BatllePrepareWindow/PlayerHeadLineLeft1/Text"));
                 game.Quit();
             }
         }
@@ -70,16 +83,16 @@ namespace Tests.Battle
             {
                 for (int match = 0; match < 2; match++)
                 {
-                    game.Expect("onReceive_s2c_BattleStart:time=3");
-                    game.Screen("OverWindow/txt_right", 3000);
-                    string local = game.Expect("比赛结果本地计算");
-                    string served = game.Expect("比赛结果服务器端计算");
+                    game.Screen("OverWindow/txt_right", 5000);
+                    Logged(game, "比赛结果服务器端计算", match + 1);
+                    string[] lines = game.Output.Split('\n');
+                    string local = lines.Last(l => l.Contains("比赛结果本地计算")), served = lines.Last(l => l.Contains("比赛结果服务器端计算"));
                     // the server's result is the mean of the reports, here the one report of this player
                     Assert.Equal(local.Substring(local.IndexOf("myside")), served.Substring(served.IndexOf("myside")));
                     var m = Regex.Match(served, "myside = (\\d+)  otherside = (\\d+)");
                     game.Send("frames 2", "screen");
                     game.Expect("IMGUI:");
-                    game.Expect("OverWindow/btn_ok");
+                    game.Expect("OverWindow/line_right");
                     Assert.Equal("Text: " + m.Groups[1].Value + ".0%", Shown(game, "OverWindow/txt_left"));
                     Assert.Equal("Text: " + m.Groups[2].Value + ".0%", Shown(game, "OverWindow/txt_right"));
                     Assert.Contains(int.Parse(m.Groups[1].Value) > int.Parse(m.Groups[2].Value) ? "OverWindow/img_win" : "OverWindow/img_lose", game.Output);

@@ -26,11 +26,11 @@ namespace Tests.Library
             UT_Config.Data.Load<UT_Data.DScene, UT_Config.XmlConfig>();
             return player;
         }
-        /// <summary>Runs frames with the agent manager's update, as AppBase does, until the agent's queue is done.</summary>
+        /// <summary>Runs frames with the asset loader and the agent manager, as AppBase does, until the agent's queue is done.</summary>
         internal static int Run(StandInPlayer player, Agent agent, int max = 1000)
         {
             int n = 0;
-            do { player.Frames(1); Singleton<Manager<Agent>>.singleton.Update(Time.deltaTime); n++; } while (agent.GetRunAction<TAction>() != null && n < max);
+            do { player.Frames(1); AssetLoader.Resolve(); Singleton<Manager<Agent>>.singleton.Update(Time.deltaTime); n++; } while (agent.GetRunAction<TAction>() != null && n < max);
             return n;
         }
 

@@ -19,7 +19,7 @@ namespace Tests.MapEditor
             {
                 using var server = Servers.Start();
                 using var game = GamePlayer.Game(server);
-                game.Send("until txt_name  Text: Player 3000", "key F7", "frames 1", "click 数据", "frames 1");
+                game.Send("until txt_name  Text: Player 3000", "key F7", "frames 1", "click 数据", "frames 1", "until 远程数据库地址 100");
                 Maria.Type(game);
                 game.Send("click 导入", "frames 1", "until ~end 0");
                 game.Expect("not found: ~end");
@@ -27,7 +27,7 @@ namespace Tests.MapEditor
                 Assert.Equal(scenes.Select(s => new object[] { (int)s.Attribute("id"), (int)s.Attribute("grid"), (string)s.Attribute("name"), (string)s.Attribute("path") }), rows);
 
                 Maria.Rows("create table grid (width int(11) not null, height int(11) not null, name varchar(255) not null, blocks mediumblob null, islets mediumblob null, id int(11) primary key)");
-                Maria.Rows("insert into grid (width,height,name,id) values (8,4,@p0,9001),(16,8,@p1,9002)", "exported_a", "exported_b");
+                Maria.Rows("insert into grid (width,height,name,id) values (@p0,@p1,@p2,@p3),(@p4,@p5,@p6,@p7)", 8, 4, "exported_a", 9001, 16, 8, "exported_b", 9002);
                 game.Send("click 导出", "frames 1", "until ~end2 0");
                 game.Expect("not found: ~end2");
                 var grids = XDocument.Load(xml).Root.Elements("grid").ToList();

@@ -32,7 +32,7 @@ namespace Tests.MapEditor
         /// <summary>Types the five fields of a database window (the first five text fields on the screen).</summary>
         public static void Type(GamePlayer player, string password = null)
         {
-            player.Send("type 1 " + Host, "type 2 " + Port, "type 3 " + Name, "type 4 " + User, "type 5 " + (password ?? Password), "frames 1");
+            player.Send("frames 1", "type 1 " + Host, "type 2 " + Port, "type 3 " + Name, "type 4 " + User, "type 5 " + (password ?? Password), "frames 1");
         }
     }
 
@@ -96,8 +96,8 @@ namespace Tests.MapEditor
             editor.Send("click 登陆");
             Look(editor, "window \"登陆地图\"");
             Assert.Equal(2L, Maria.Rows("select count(*) from information_schema.tables where table_schema=@p0 and table_name in ('grid','jump')", Maria.Name)[0][0]);
-            editor.Send("click 返回");
-            Maria.Rows("insert into grid (width,height,name,id) values (8,8,'listed',77)");
+            editor.Send("click 返回", "frames 1");
+            Maria.Rows("insert into grid (width,height,name,id) values (@p0,@p1,@p2,@p3)", 8, 8, "listed", 77);
             Maria.Type(editor);
             editor.Send("click 登陆");
             Assert.Contains("(名称): listed", Look(editor, "window \"登陆地图\""));
@@ -110,7 +110,7 @@ namespace Tests.MapEditor
             Look(editor, "window \"登陆地图\"");
             editor.Send("click 新建", "frames 1", "type 1 9001", "type 2 test_map", "type 3 16", "type 4 8", "frames 1", "click 创建", "frames 5");
             Assert.Contains("(名称): test_map", Look(editor, "window \"编辑地图\""));
-            var row = Maria.Rows("select width,height,name,blocks,islets from grid where id=9001").Single();
+            var row = Maria.Rows("select width,height,name,blocks,islets from grid where id=@p0", 9001).Single();
             Assert.Equal(new object[] { 16, 8, "test_map" }, row.Take(3));
             Assert.Equal(new byte[128], row[3]);
             Assert.Equal(new byte[128], row[4]);
@@ -215,7 +215,7 @@ namespace Tests.MapEditor
             editor.Send("mouse 1250 700", "axis Vertical 1", "frames 30", "axis Vertical 0");
             var walked = Cell(editor, 640, 360);
             Assert.NotEqual(start, walked);
-            editor.Send("mouse 1250 700", "drag MapEditor/窗体/InGameSyncWindow/Joystick/JMove 100 0", "frames 30", "pointer MapEditor/窗体/InGameSyncWindow/Joystick/JMove up");
+            editor.Send("mouse 1250 700", "frames 1", "drag MapEditor/窗体/InGameSyncWindow/Joystick/JMove 100 0", "frames 30", "pointer MapEditor/窗体/InGameSyncWindow/Joystick/JMove up");
             Assert.NotEqual(walked, Cell(editor, 640, 360));
             editor.Send("click 返回");
             Look(editor, "window \"登陆地图\"");

@@ -46,7 +46,7 @@ namespace Tests.MapEditor
             Assert.Equal(1, Grid(adapter, 6, "other", 1, null).Commit());
             var grid = Grid(adapter, 5, name + "!", 2, new byte[] { 0, 1 });
             Assert.Equal(2, grid.Commit());
-            Assert.Equal(new object[] { 2, name + "!", new byte[] { 0, 1 }, DBNull.Value }, Maria.Rows("select width,name,blocks,islets from grid where id=5").Single());
+            Assert.Equal(new object[] { 2, name + "!", new byte[] { 0, 1 }, DBNull.Value }, Maria.Rows("select width,name,blocks,islets from grid where id=@p0", 5).Single());
 
             var read = Table.CreateTable<TGrid>(adapter);
             read.id = 5;
@@ -66,7 +66,7 @@ namespace Tests.MapEditor
         [Fact]
         public void GetTablesReturnsEveryRowWithItsColumnTypesAndLeavesNullColumnsAtTheirDefault()
         {
-            Maria.Rows("insert into grid (width,height,name,blocks,islets,id) values (2,1,'a',@p0,null,1),(1,1,'b',null,@p1,2)", new byte[] { 1, 1 }, new byte[] { 3 });
+            Maria.Rows("insert into grid (width,height,name,blocks,islets,id) values (@p0,@p1,@p2,@p3,null,@p4),(@p5,@p6,@p7,null,@p8,@p9)", 2, 1, "a", new byte[] { 1, 1 }, 1, 1, 1, "b", new byte[] { 3 }, 2);
             var grids = Table.GetTables<TGrid>(adapter).OrderBy(g => g.id).ToList();
             Assert.Equal(2, grids.Count);
             Assert.Equal(new object[] { 1, 2, 1, "a", new byte[] { 1, 1 }, null }, new object[] { grids[0].id, grids[0].width, grids[0].height, grids[0].name, grids[0].blocks, grids[0].islets });

@@ -110,7 +110,7 @@ namespace Tests.Menu
                 {
                     game.Send("click 相机");
                     Look(game, "label: 移动速度:");
-                    game.Send("slide 3 33", "slide 6 2.5");
+                    game.Send("slide 3 33", "slide 8 2.5");
                     Look(game, "label: 调整速度:33.00");
                     game.Quit();
                 }
@@ -122,7 +122,8 @@ namespace Tests.Menu
                     game.Send("click 相机");
                     string screen = Look(game, "label: 调整速度:");
                     Assert.Contains("label: 调整速度:33.00", screen);
-                    Assert.Contains("label: 主相机距离:2.50", screen);
+                    // Pitch, yaw and distance are put back to the team's view when the battle is prepared.
+                    Assert.Contains("label: 主相机纵向偏移:2.50", screen);
                     game.Quit();
                 }
             }

@@ -20,7 +20,7 @@ namespace Tests.Paint
         static string Fight(GamePlayer game)
         {
             game.Screen("txt_name  Text: Player");
-            game.Send("click btn_fight");
+            game.Send("click btn_fight", "until ImageTimerBg/Text  Text: 00: 6000");
             string faction = Regex.Match(game.Expect("setUserHeader[Player"), @":\(\d+:(\w+)\)").Groups[1].Value;
             game.Screen("ImageTimerBg/Text  Text: 00:", 6000);
             return faction;

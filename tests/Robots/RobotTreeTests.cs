@@ -35,17 +35,15 @@ namespace Tests.Robots
 
         public static RoleController Roles { get { return Singleton<RoleController>.singleton; } }
 
-        /// <summary>Stops every robot of the module and gives robot i a new agent on tree, ticked only by Tick.</summary>
+        /// <summary>Stops every robot of the module and gives a living robot (the first from i on) a new agent on tree, ticked only by Tick.</summary>
         public AIPlayer Take(int i, string tree = "NewNoneStopRunning")
         {
             List<AIPlayer> robots = Module.GetRobots();
-            robots.ForEach(r => r.Enabled = false);
-            Player.Frames(1);
-            var bot = new AIPlayer(robots[i].GetRole().property.mmo_user, tree);
+            robots.ForEach(r => { r.Enabled = false; Roles.ResetRole(r.GetRole()); });
+            Player.Frames(30);
+            Role role = robots.Skip(i).Concat(robots).Select(r => r.GetRole()).First(r => !r.IsState<TDeathState>() && !r.IsState<TBornState>());
+            var bot = new AIPlayer(role.property.mmo_user, tree);
             Assert.True(bot.Load());
-            Role role = bot.GetRole();
-            Roles.StopRoleNavigation(role);
-            if (!role.IsState<TIdleState>()) role.SwitchState<TIdleState>();
             role[5] = role[7];
             return bot;
         }
@@ -56,6 +54,24 @@ namespace Tests.Robots
             Player.Frames(1);
             if (seed >= 0) UnityEngine.Random.InitState(seed);
             bot.Update(0.02f);
+        }
+
+        /// <summary>Ticks the agent through the walk it starts; whether the robot fired on the way.</summary>
+        public bool Walk(AIPlayer bot)
+        {
+            Role role = bot.GetRole();
+            bool fired = false;
+            Tick(bot);
+            string seen = role.GetStateType() + " " + role[5] + " " + bot.IsDead();
+            Assert.True(Roles.IsRoleNavigating(role), seen);
+            for (int i = 0; i < 100 && Roles.IsRoleNavigating(role) && !Roles.IsRoleNavigatingStoped(role); i++)
+            {
+                Tick(bot);
+                fired |= role.IsState<TSkillState>();
+                seen += ";" + role.GetStateType() + " " + role[5] + " " + role.position;
+            }
+            UnityEngine.Debug.Log(seen);
+            return fired;
         }
 
         /// <summary>A seed whose first Random() is on the wanted side of the limit.</summary>
@@ -137,7 +153,7 @@ namespace Tests.Robots
             Assert.True(role.forward.x > 0.9f, "turned to " + role.forward);
             Assert.True(role.IsState<TSkillState>());
             Assert.True(RobotBattle.Roles.IsRoleNavigating(role));
-            for (int i = 0; i < 100 && !RobotBattle.Roles.IsRoleNavigatingStoped(role); i++)
+            for (int i = 0; i < 100 && RobotBattle.Roles.IsRoleNavigating(role) && !RobotBattle.Roles.IsRoleNavigatingStoped(role); i++)
                 battle.Tick(bot);
             Assert.True((role.position - enemy.position).magnitude < 1f, "stopped at " + role.position + ", enemy at " + enemy.position);
         }
@@ -156,24 +172,15 @@ namespace Tests.Robots
             Assert.Equal(-1, (int)role.GetFactionFactorOnGround());
 
             role[5] = 0;
-            bool fired = false;
-            battle.Tick(bot);
-            Assert.True(RobotBattle.Roles.IsRoleNavigating(role));
-            for (int i = 0; i < 100 && !RobotBattle.Roles.IsRoleNavigatingStoped(role); i++)
-            {
-                battle.Tick(bot);
-                fired |= role.IsState<TSkillState>();
-            }
-            Assert.False(fired);
-            Assert.Equal(1, (int)role.GetFactionFactorOnGround());
+            Assert.False(battle.Walk(bot));
+            Assert.True(1 == role.GetFactionFactorOnGround(), battle.Log.ToString().Split('\n').Last(l => l.StartsWith("Log: T")));
 
             // With a full magazine on the same ground it fires as it goes.
             bot = battle.Take(2);
             bot._set_SearchEnemyRange(0);
             battle.Place(role, 30.5f, 20.5f, new Vector2(1, 0));
             paint.PaintCircle(role.position, 5, level, role.GetEnemyFaction());
-            battle.Tick(bot);
-            Assert.True(role.IsState<TSkillState>());
+            Assert.True(battle.Walk(bot));
         }
 
         [Fact]

@@ -1,0 +1,71 @@
+using System.Linq;
+using Xunit;
+using static Tests.Battle.MatchTests;
+
+namespace Tests.Battle
+{
+    public class BattleTests
+    {
+        [Fact]
+        public void SticksKeysSneakAndTrickDriveTheRoleAndOthersMessagesHurtKillAndRebirthIt()
+        {
+            using (var server = Servers.Start(duration: 60, respawn: 1, wait: 2))
+            using (var game = Fight(server))
+            {
+                game.Screen("txt_matchNum  Text: 1/6", 300);
+                using (var rival = new RawUser(server, "Rival"))
+                {
+                    int me = rival.LoadWithRobots("Player");
+                    rival.WaitExt("s2c_BattleStart");
+                    game.Screen("ImageTimerBg/Text  Text: 00:5", 1000);
+                    Assert.Equal("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
+
+                    // others' moves, stops, facings and skills are mirrored without fault
+                    rival.Ext("c2c_move", "Playerid", rival.Id, "X", 20f, "Z", 15f, "Fwdmovex", -1f, "Fwdmovez", 0f, "Fwdfacex", -1f, "Fwdfacez", 0f, "Movespeed", 5f, "Isadjust", 0, "FactionFactor", 0, "Time", 0L);
+                    rival.Ext("c2c_faceto", "Playerid", rival.Id, "Fwdfacex", 0f, "Fwdfacez", 1f, "Time", 0L);
+                    rival.Ext("c2c_stop", "Playerid", rival.Id, "X", 19f, "Z", 15f, "Fwdfacex", 0f, "Fwdfacez", 1f, "Movespeed", 5f, "FactionFactor", 0, "Time", 0L);
+                    rival.Ext("c2c_skill", "Playerid", rival.Id, "Fwdfacex", -1f, "Fwdfacez", 0f, "Skillid", 1101);
+                    // two hits: the hurt overlay by life; two more: killed by the rival, then reborn
+                    for (int i = 0; i < 2; i++) rival.Ext("c2c_hurt", "Playerid", rival.Id, "Targetid", me, "Skillid", 1101, "Targetlifeframe", 0, "TargetIsDie", 0);
+                    game.Screen("HurtStateWindow/Hurtstate_lv", 300);
+                    for (int i = 0; i < 2; i++) rival.Ext("c2c_hurt", "Playerid", rival.Id, "Targetid", me, "Skillid", 1101, "Targetlifeframe", 0, "TargetIsDie", 0);
+                    rival.WaitExt("s2c_PlayerDie", d => d.GetInt("Playerid") == me && d.GetUtfString("HitPlayerName") == "Rival");
+                    game.Screen("Killer/Text  Text: Kiiled by:Rival", 300);
+                    game.Send("frames 2", "screen");
+                    game.Expect("DeathViewWindow/Killer/Text");
+                    Assert.Equal("Text: 1", Shown(game, "DeathViewWindow/RebornTimmer/Text"));
+                    rival.WaitExt("s2c_PlayerRebirth", d => d.GetInt("Playerid") == me);
+                    game.Send("frames 100", "screen");
+                    game.Expect("IMGUI:");
+                    game.Expect("ImageTimerBg/Text");
+                    Assert.DoesNotContain("Hurtstate_lv", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
+                    Assert.DoesNotContain("DeathViewWindow", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
+
+                    // the move stick moves the role, the fire stick fires it and paints: score and power rise
+                    game.Send("drag Joystick/JMove 0 80", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
+                    game.Send("pointer Joystick/JMove up", "frames 20");
+                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
+                    game.Send("axis Horizontal 1", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
+                    game.Send("axis Horizontal 0", "frames 20");
+                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
+                    game.Send("pointer sneak down", "frames 10");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
+                    game.Send("pointer sneak up", "frames 10", "drag Joystick/JFire 80 0");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1201);
+                    for (int i = 0; i < 100 && Shown(game, "InGameSyncWindow/Skill/trick") != "Button"; i++)
+                    {
+                        game.Send("frames 20", "screen");
+                        game.Expect("ImageTimerBg/Text");
+                    }
+                    Assert.NotEqual("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
+                    game.Send("pointer Joystick/JFire up", "click Skill/trick", "frames 10");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
+                }
+                Assert.DoesNotContain("Exception", game.Output);
+                game.Quit();
+            }
+        }
+    }
+}
