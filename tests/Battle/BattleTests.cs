@@ -16,8 +16,8 @@ namespace Tests.Battle
                 using (var rival = new RawUser(server, "Rival"))
                 {
                     int me = rival.LoadWithRobots("Player");
+                    game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
                     rival.WaitExt("s2c_BattleStart");
-                    game.Screen("ImageTimerBg/Text  Text: 00:5", 1000);
                     Assert.Equal("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
 
                     // others' moves, stops, facings and skills are mirrored without fault

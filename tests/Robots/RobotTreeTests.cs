@@ -63,9 +63,14 @@ namespace Tests.Robots
             bool fired = false;
             Tick(bot);
             string seen = role.GetStateType() + " " + role[5] + " " + bot.IsDead();
+            var act = typeof(RoleController).GetField("mRoleNavigateActionMapping", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Roles) as System.Collections.IDictionary;
+            var a = act[role];
+            seen += " target " + a.GetType().GetField("mTargetPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a) + " path " + string.Join(",", ((IEnumerable<Vector2>)a.GetType().GetField("mPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a)).Select(v => v.ToString())) + " prof " + role.profession;
             Assert.True(Roles.IsRoleNavigating(role), seen);
             for (int i = 0; i < 100 && Roles.IsRoleNavigating(role) && !Roles.IsRoleNavigatingStoped(role); i++)
             {
+                Player.Frames(1);
+                seen += " path " + string.Join(",", ((IEnumerable<Vector2>)a.GetType().GetField("mPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a)).Select(v => v.ToString())) + " stopped " + Roles.IsRoleNavigatingStoped(role) + " at " + role.position + " " + role.GetStateType();
                 Tick(bot);
                 fired |= role.IsState<TSkillState>();
                 seen += ";" + role.GetStateType() + " " + role[5] + " " + role.position;
