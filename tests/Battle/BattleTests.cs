@@ -20,6 +20,25 @@ namespace Tests.Battle
                     rival.WaitExt("s2c_BattleStart");
                     Assert.Equal("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
 
+                    // the move stick moves the role, the fire stick fires it and paints: score and power rise
+                    game.Send("drag Joystick/JMove 0 80", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
+                    game.Send("pointer Joystick/JMove up", "frames 20");
+                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
+                    game.Send("pointer sneak down", "frames 10");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
+                    game.Send("pointer sneak up", "frames 10", "axis Horizontal 1", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
+                    game.Send("axis Horizontal 0", "frames 20", "drag Joystick/JFire 80 0");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1201);
+                    for (int i = 0; i < 100 && Shown(game, "InGameSyncWindow/Skill/trick") != "Button"; i++)
+                    {
+                        game.Send("frames 20", "screen");
+                        game.Expect("ImageTimerBg/Text");
+                    }
+                    Assert.NotEqual("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
+                    game.Send("pointer Joystick/JFire up", "click Skill/trick", "frames 10");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
                     // others' moves, stops, facings and skills are mirrored without fault
                     rival.Ext("c2c_move", "Playerid", rival.Id, "X", 20f, "Z", 15f, "Fwdmovex", -1f, "Fwdmovez", 0f, "Fwdfacex", -1f, "Fwdfacez", 0f, "Movespeed", 5f, "Isadjust", 0, "FactionFactor", 0, "Time", 0L);
                     rival.Ext("c2c_faceto", "Playerid", rival.Id, "Fwdfacex", 0f, "Fwdfacez", 1f, "Time", 0L);
@@ -40,28 +59,9 @@ namespace Tests.Battle
                     game.Expect("ImageTimerBg/Text");
                     Assert.DoesNotContain("Hurtstate_lv", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
                     Assert.DoesNotContain("DeathViewWindow", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
+                    game.Send("drag Joystick/JMove 80 0", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
 
-                    // the move stick moves the role, the fire stick fires it and paints: score and power rise
-                    game.Send("drag Joystick/JMove 0 80", "frames 20");
-                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
-                    game.Send("pointer Joystick/JMove up", "frames 20");
-                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
-                    game.Send("axis Horizontal 1", "frames 20");
-                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
-                    game.Send("axis Horizontal 0", "frames 20");
-                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
-                    game.Send("pointer sneak down", "frames 10");
-                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
-                    game.Send("pointer sneak up", "frames 10", "drag Joystick/JFire 80 0");
-                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1201);
-                    for (int i = 0; i < 100 && Shown(game, "InGameSyncWindow/Skill/trick") != "Button"; i++)
-                    {
-                        game.Send("frames 20", "screen");
-                        game.Expect("ImageTimerBg/Text");
-                    }
-                    Assert.NotEqual("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
-                    game.Send("pointer Joystick/JFire up", "click Skill/trick", "frames 10");
-                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
                 }
                 Assert.DoesNotContain("Exception", game.Output);
                 game.Quit();

@@ -9,7 +9,7 @@ namespace Tests.Library
     public class BehaviorTreeTests
     {
         const string Fail = "<Decorators><NNot name=\"f\" rect=\"0,0,100,50\" arg=\"yes\" /></Decorators>";
-        static readonly StandInPlayer player = new StandInPlayer(TextWriter.Null);
+        static readonly StandInPlayer player = MapRoutingTests.World();
 
         static string Wait(string name, int x, string inner = "", string delay = "")
         {

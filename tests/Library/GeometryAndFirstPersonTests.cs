@@ -19,7 +19,7 @@ namespace Tests.Library
         [Fact]
         public void GeometrySwapsItsMeshes()
         {
-            StandInPlayer player = new StandInPlayer(TextWriter.Null);
+            StandInPlayer player = MapRoutingTests.World();
             Geometry geometry = Geometry.Create(null, "geo");
             MeshFilter filter = geometry.gameObject.GetComponent<MeshFilter>();
             Assert.NotNull(geometry.gameObject.GetComponent<MeshRenderer>());
@@ -42,7 +42,7 @@ namespace Tests.Library
         [Fact]
         public void FirstPersonTurnsTheTargetWithinItsLimitsAndTheCameraFollows()
         {
-            StandInPlayer player = new StandInPlayer(TextWriter.Null);
+            StandInPlayer player = MapRoutingTests.World();
             new GameObject("camera").AddComponent<Camera>().tag = "MainCamera";
             var ui = new GameObject("ui");
             var stick = new GameObject("JLook", typeof(RectTransform));

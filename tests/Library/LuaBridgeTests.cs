@@ -18,8 +18,7 @@ namespace Tests.Library
         /// <summary>Starts Game as the player does, with Lua on; it goes as far as "main", which the repository does not ship.</summary>
         static StandInPlayer StartLua(StringWriter log)
         {
-            Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
-            var player = new StandInPlayer(log);
+            StandInPlayer player = MapRoutingTests.World(log);
             player.Start(typeof(Game).Assembly, "Game", "useLua=true", "useRemote=false", "cfgURL=http://127.0.0.1:9/", "httpEndpoint=http://127.0.0.1:9/www/json.php");
             player.Frames(2);
             return player;

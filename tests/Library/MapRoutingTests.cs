@@ -11,11 +11,16 @@ namespace Tests.Library
     public class MapRoutingTests
     {
         static bool loaded;
-        /// <summary>A fresh world; the map tables loaded once (as GameModule.OnLoad does) from the repository's data/.</summary>
-        internal static StandInPlayer Player()
+        /// <summary>A fresh world; the engine stand-in finds data/ from the working directory, which must be the repository.</summary>
+        internal static StandInPlayer World(TextWriter output = null)
         {
             Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
-            var player = new StandInPlayer(TextWriter.Null);
+            return new StandInPlayer(output ?? TextWriter.Null);
+        }
+        /// <summary>A fresh world and the map tables, loaded once (as GameModule.OnLoad does).</summary>
+        internal static StandInPlayer Player()
+        {
+            StandInPlayer player = World();
             if (loaded) return player;
             loaded = true;
             Resource.isPersistent = true;

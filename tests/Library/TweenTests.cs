@@ -83,7 +83,9 @@ namespace Tests.Library
             Assert.True(agent.gameObject.activeSelf);
             Assert.NotNull(Scene.Find(1));
             Assert.Equal(1, Map.current.id);
-            agent.Destroy();
+            // As AppBase does on quit, so that later tests start without these agents.
+            Singleton<Manager<Agent>>.singleton.Clear();
+            AssetLoader.Clear();
         }
     }
 }

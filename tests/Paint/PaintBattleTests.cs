@@ -61,7 +61,7 @@ namespace Tests.Paint
                 foreach (Match m in Regex.Matches(Regex.Match(screen, "GL: .*").Value, @"lines \S+ (\d+)")) lines += int.Parse(m.Groups[1].Value);
                 Assert.Equal(4 * 46 * 40, lines);
                 Assert.True(Number(screen, @"lines white (\d+)") > 0, screen);
-                Assert.DoesNotContain("GL:", Look(game, "key F9", "frames 1"));
+                Assert.DoesNotContain("GL:", Look(game, "key F9", "frames 2"));
                 game.Quit();
             }
         }
@@ -73,13 +73,14 @@ namespace Tests.Paint
             using (var game = GamePlayer.Game(server))
             {
                 Fight(game);
+                game.Send("until txt_left 6000");
                 Match local = Regex.Match(game.Expect("比赛结果本地原始"), @"myside = (\d+)/(\d+)  otherside = (\d+)/(\d+)");
                 float mine = float.Parse(local.Groups[1].Value), other = float.Parse(local.Groups[3].Value);
                 Assert.Equal("1840", local.Groups[2].Value);
                 Assert.True(mine + other > 0);
                 int share = (int)Math.Round(mine / (mine + other) * 100);
                 game.Screen("txt_left  Text: " + share + ".0%");
-                Assert.Contains("txt_right  Text: " + (100 - share) + ".0%", game.Output);
+                game.Expect("txt_right  Text: " + (100 - share) + ".0%");
                 game.Quit();
             }
         }
@@ -91,7 +92,7 @@ namespace Tests.Paint
             using (var game = GamePlayer.Game(server))
             {
                 Fight(game);
-                string screen = Look(game, "frames 100", "key F7", "frames 1", "click 喷涂", "frames 1");
+                string screen = Look(game, "frames 100", "key F7", "frames 1", "click 喷涂", "frames 2");
                 Assert.Contains("window \"喷涂状态\"", screen);
                 int paints = Number(screen, @"label: Ground\s+label: :(\d+)/\d+");
                 Assert.True(paints > 0 && Number(screen, @"label: Ground\s+label: :\d+/(\d+)") > 0, screen);

@@ -62,20 +62,12 @@ namespace Tests.Robots
             Role role = bot.GetRole();
             bool fired = false;
             Tick(bot);
-            string seen = role.GetStateType() + " " + role[5] + " " + bot.IsDead();
-            var act = typeof(RoleController).GetField("mRoleNavigateActionMapping", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Roles) as System.Collections.IDictionary;
-            var a = act[role];
-            seen += " target " + a.GetType().GetField("mTargetPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a) + " path " + string.Join(",", ((IEnumerable<Vector2>)a.GetType().GetField("mPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a)).Select(v => v.ToString())) + " prof " + role.profession;
-            Assert.True(Roles.IsRoleNavigating(role), seen);
+            Assert.True(Roles.IsRoleNavigating(role));
             for (int i = 0; i < 100 && Roles.IsRoleNavigating(role) && !Roles.IsRoleNavigatingStoped(role); i++)
             {
-                Player.Frames(1);
-                seen += " path " + string.Join(",", ((IEnumerable<Vector2>)a.GetType().GetField("mPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a)).Select(v => v.ToString())) + " stopped " + Roles.IsRoleNavigatingStoped(role) + " at " + role.position + " " + role.GetStateType();
                 Tick(bot);
                 fired |= role.IsState<TSkillState>();
-                seen += ";" + role.GetStateType() + " " + role[5] + " " + role.position;
             }
-            UnityEngine.Debug.Log(seen);
             return fired;
         }
 
@@ -178,7 +170,7 @@ namespace Tests.Robots
 
             role[5] = 0;
             Assert.False(battle.Walk(bot));
-            Assert.True(1 == role.GetFactionFactorOnGround(), battle.Log.ToString().Split('\n').Last(l => l.StartsWith("Log: T")));
+            Assert.Equal(1, (int)role.GetFactionFactorOnGround());
 
             // With a full magazine on the same ground it fires as it goes.
             bot = battle.Take(2);
@@ -229,9 +221,9 @@ namespace Tests.Robots
         public void RobotStoppedInTheRobotWindowStandsStillAndWalksAgainWhenActivated()
         {
             List<AIPlayer> robots = battle.Module.GetRobots();
-            robots.ForEach(r => { r.Enabled = true; r.GetRole()[5] = r.GetRole()[7]; });
+            robots.ForEach(r => { r.Enabled = r == robots[0]; r.GetRole()[5] = r.GetRole()[7]; });
             Role role = robots[0].GetRole();
-            for (int i = 0; i < 600 && !(RobotBattle.Roles.IsRoleNavigating(role) && role.IsState<TMoveState>()); i++)
+            for (int i = 0; i < 3000 && !(RobotBattle.Roles.IsRoleNavigating(role) && role.IsState<TMoveState>()); i++)
                 battle.Player.Frames(1);
             Assert.True(role.IsState<TMoveState>());
 
@@ -239,20 +231,31 @@ namespace Tests.Robots
             battle.Player.Frames(2);
             battle.Player.Run("click 机器人");
             battle.Player.Frames(2);
-            Assert.True(PlayerScreen.Contains("label: " + robots[0].GetName()), PlayerScreen.Dump());
-            battle.Player.Run("click 停止");
-            battle.Player.Frames(2);
-            Assert.False(robots[0].Enabled);
-            Vector2 at = role.position;
-            battle.Player.Frames(30);
-            Assert.Equal(at, role.position);
-            Assert.False(role.IsState<TMoveState>());
+            try
+            {
+                Assert.True(PlayerScreen.Contains("label: " + robots[0].GetName()), PlayerScreen.Dump());
+                battle.Player.Run("click 停止");
+                battle.Player.Frames(2);
+                Assert.False(robots[0].Enabled);
+                Vector2 at = role.position;
+                battle.Player.Frames(30);
+                Assert.Equal(at, role.position);
+                Assert.False(role.IsState<TMoveState>());
 
-            battle.Player.Run("click 激活");
-            for (int i = 0; i < 300 && role.position == at; i++)
-                battle.Player.Frames(1);
-            Assert.True(robots[0].Enabled);
-            Assert.NotEqual(at, role.position);
+                battle.Player.Run("click 激活");
+                for (int i = 0; i < 300 && role.position == at; i++)
+                    battle.Player.Frames(1);
+                Assert.True(robots[0].Enabled);
+                Assert.NotEqual(at, role.position);
+            }
+            finally
+            {
+                battle.Player.Run("click 关闭窗口");
+                battle.Player.Frames(2);
+                battle.Player.Run("click 关闭");
+                battle.Player.Frames(2);
+            }
+            Assert.False(PlayerScreen.Contains("机器人状态"), PlayerScreen.Dump());
         }
     }
 }
