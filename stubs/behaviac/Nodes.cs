@@ -204,7 +204,7 @@ namespace behaviac
                 float chosen = task.m_total * r, sum = 0;
                 for (int i = 0; i < task.m_weights.Length && task.m_active == null; i++)
                 {
-                    sum += 1; chosen = task.m_weights.Length * r;
+                    sum += task.m_weights[i];
                     if (task.m_weights[i] > 0 && sum >= chosen)
                         task.m_active = task.m_children[i];
                 }

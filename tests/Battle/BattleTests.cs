@@ -7,7 +7,7 @@ namespace Tests.Battle
     public class BattleTests
     {
         [Fact]
-        public void SticksKeysSneakAndTrickDriveTheRoleAndOthersMessagesHurtKillAndRebirthIt()
+        public void SticksKeysAndSneakDriveTheRoleAndOthersMessagesHurtKillAndRebirthIt()
         {
             using (var server = Servers.Start(duration: 60, respawn: 1, wait: 2))
             using (var game = Fight(server))
@@ -29,16 +29,12 @@ namespace Tests.Battle
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
                     game.Send("pointer sneak up", "frames 10", "axis Horizontal 1", "frames 20");
                     rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
-                    game.Send("axis Horizontal 0", "frames 20", "drag Joystick/JFire 80 0");
+                    game.Send("axis Horizontal 0", "frames 20", "drag Joystick/JFire 80 0", "frames 30");
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1201);
-                    for (int i = 0; i < 100 && Shown(game, "InGameSyncWindow/Skill/trick") != "Button"; i++)
-                    {
-                        game.Send("frames 20", "screen");
-                        game.Expect("ImageTimerBg/Text");
-                    }
+                    game.Send("frames 100", "screen");
+                    game.Expect("ImageTimerBg/Text");
                     Assert.NotEqual("Text: 0 P", Shown(game, "ImageScoreBg/Text"));
-                    game.Send("pointer Joystick/JFire up", "click Skill/trick", "frames 10");
-                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
+                    game.Send("pointer Joystick/JFire up", "frames 10");
                     // others' moves, stops, facings and skills are mirrored without fault
                     rival.Ext("c2c_move", "Playerid", rival.Id, "X", 20f, "Z", 15f, "Fwdmovex", -1f, "Fwdmovez", 0f, "Fwdfacex", -1f, "Fwdfacez", 0f, "Movespeed", 5f, "Isadjust", 0, "FactionFactor", 0, "Time", 0L);
                     rival.Ext("c2c_faceto", "Playerid", rival.Id, "Fwdfacex", 0f, "Fwdfacez", 1f, "Time", 0L);

@@ -9,7 +9,9 @@ namespace Tests.Library
     public class BehaviorTreeTests
     {
         const string Fail = "<Decorators><NNot name=\"f\" rect=\"0,0,100,50\" arg=\"yes\" /></Decorators>";
-        static readonly StandInPlayer player = MapRoutingTests.World();
+        static readonly StandInPlayer player;
+        // Explicit, so that the world (and the working directory the engine reads data/ from) is set before Load touches the engine.
+        static BehaviorTreeTests() { player = MapRoutingTests.World(); }
 
         static string Wait(string name, int x, string inner = "", string delay = "")
         {

@@ -40,6 +40,18 @@ namespace Tests.Library
             Play(TScaleTo.Create(0.5f, 3f));
             Near(Vector3.one * 3f, t.localScale);
 
+            // Fades act on the material's alpha.
+            agent.gameObject.AddComponent<MeshRenderer>();
+            Play(TFadeOut.Create(0.2f));
+            Assert.Equal(0f, agent.material.color.a);
+            agent.PostAction(TFadeTo.Create(0.4f, 0.5f));
+            for (int i = 0; i < 11; i++) { player.Frames(1); Singleton<Manager<Agent>>.singleton.Update(Time.deltaTime); }
+            Assert.InRange(agent.material.color.a, 0.2f, 0.3f);
+            MapRoutingTests.Run(player, agent);
+            Assert.Equal(0.5f, agent.material.color.a);
+            Play(TFadeIn.Create(0.2f));
+            Assert.Equal(1f, agent.material.color.a);
+
             agent.MoveTo(Vector3.zero);
             Play(TCurve.Create(0.5f, Hermite.Create(0f, 0f, 0f, 1f, 0f, 0f, 1f, 10f, 0f, 0f, 1f, 0f, 0f, 1f), false, false, 0f, 1f));
             Near(new Vector3(10f, 0f, 0f), t.position);

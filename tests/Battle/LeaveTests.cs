@@ -1,0 +1,76 @@
+using System.IO;
+using Xunit;
+using static Tests.Battle.MatchTests;
+
+namespace Tests.Battle
+{
+    public class LeaveTests
+    {
+        [Fact]
+        public void QuitOnTheMatchWindowGoesBackToSelectRole()
+        {
+            using (var server = Servers.Start(wait: 60))
+            using (var game = Fight(server))
+            {
+                game.Screen("MatchWindow/btn_quit", 300);
+                game.Send("click btn_quit");
+                game.Screen("SelectRoleWindow/btn_fight", 100);
+                Assert.Null(Shown(game, "MatchWindow/txt_matchNum") is string s && game.Output.LastIndexOf("txt_matchNum") > game.Output.LastIndexOf("IMGUI:") ? s : null);
+                game.Quit();
+            }
+        }
+
+        [Fact]
+        public void EscInBattleAsksAndLeaves()
+        {
+            using (var server = Servers.Start(duration: 60))
+            using (var game = Fight(server))
+            {
+                game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
+                game.Send("key Escape");
+                game.Screen("Do you really want to leave?", 50);
+                game.Send("click Yes");
+                game.Screen("SelectRoleWindow/btn_fight", 100);
+                game.Quit();
+            }
+        }
+
+        [Fact]
+        public void TheServerDroppingTheConnectionShowsNetworkDisconnectedThenSelectRole()
+        {
+            using (var server = Servers.Start(duration: 60))
+            using (var game = Fight(server))
+            {
+                game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
+                server.Stop();
+                game.Screen("Network Disconnected. The battle has ended.", 500);
+                game.Send("click Quit Now");
+                game.Screen("SelectRoleWindow/btn_fight", 100);
+                game.Quit();
+            }
+        }
+
+        /// <summary>Fails the server's extension while it starts the battle, so it answers the last c2c_BattleLoaded with s2c_error.</summary>
+        sealed class FailingLog : StringWriter
+        {
+            public override void WriteLine(string format, object arg0, object arg1) { if (format.Contains(" started for ")) throw new InvalidDataException("start failed"); }
+            public override void WriteLine(string format, params object[] args) { }
+        }
+
+        [Fact]
+        public void AServerErrorShowsAnAlertThenSelectRole()
+        {
+            using (var server = Servers.Start(duration: 60))
+            {
+                server.Options.Log = new FailingLog();
+                using (var game = Fight(server))
+                {
+                    game.Screen("Unexpected server error occurred.", 2000);
+                    game.Send("click OK");
+                    game.Screen("SelectRoleWindow/btn_fight", 100);
+                    game.Quit();
+                }
+            }
+        }
+    }
+}
