@@ -12,10 +12,13 @@ namespace Tests.Battle
             using (var server = Servers.Start(wait: 60))
             using (var game = Fight(server))
             {
-                game.Screen("MatchWindow/btn_quit", 300);
+                game.Screen("MatchWindow/txt_matchNum  Text: 1/6", 300);
                 game.Send("click btn_quit");
-                game.Screen("SelectRoleWindow/btn_fight", 100);
-                Assert.Null(Shown(game, "MatchWindow/txt_matchNum") is string s && game.Output.LastIndexOf("txt_matchNum") > game.Output.LastIndexOf("IMGUI:") ? s : null);
+                game.Send("frames 5", "screen");
+                game.Expect("IMGUI:");
+                game.Expect("SelectRoleWindow/layer_equip/img_equip");
+                Assert.DoesNotContain("MatchWindow", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
+                Assert.Contains("Disconnect.process", game.Output);
                 game.Quit();
             }
         }
@@ -29,7 +32,7 @@ namespace Tests.Battle
                 game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
                 game.Send("key Escape");
                 game.Screen("Do you really want to leave?", 50);
-                game.Send("click Yes");
+                game.Send("click btn_positive");
                 game.Screen("SelectRoleWindow/btn_fight", 100);
                 game.Quit();
             }
@@ -44,7 +47,7 @@ namespace Tests.Battle
                 game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
                 server.Stop();
                 game.Screen("Network Disconnected. The battle has ended.", 500);
-                game.Send("click Quit Now");
+                game.Send("click btn_positive");
                 game.Screen("SelectRoleWindow/btn_fight", 100);
                 game.Quit();
             }
@@ -66,7 +69,7 @@ namespace Tests.Battle
                 using (var game = Fight(server))
                 {
                     game.Screen("Unexpected server error occurred.", 2000);
-                    game.Send("click OK");
+                    game.Send("click btn_positive");
                     game.Screen("SelectRoleWindow/btn_fight", 100);
                     game.Quit();
                 }

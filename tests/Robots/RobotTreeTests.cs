@@ -16,6 +16,7 @@ namespace Tests.Robots
     {
         readonly GameServerStub.GameServer server;
         readonly string cwd = Directory.GetCurrentDirectory();
+        readonly System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
         public readonly StringWriter Log = new StringWriter();
         public readonly StandInPlayer Player;
         public readonly RobotControllerModule Module;
@@ -23,6 +24,9 @@ namespace Tests.Robots
         public RobotBattle()
         {
             server = Servers.Start(duration: 600, respawn: 1);
+            // Another test may have run the game in this process before: its singletons go, as they would with a new process.
+            foreach (Type t in typeof(global::Game).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+                typeof(Singleton<>).MakeGenericType(t).GetField("m_Singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
             Player = new StandInPlayer(Log);
             Player.Start(typeof(global::Game).Assembly, new[] { "Game", "CyneTra.AdjustManuallyStarter" }, "useLua=false", "useRemote=false",
@@ -102,6 +106,7 @@ namespace Tests.Robots
             Player.Quit();
             server.Dispose();
             Directory.SetCurrentDirectory(cwd);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
         }
     }
 
@@ -109,6 +114,19 @@ namespace Tests.Robots
     {
         readonly RobotBattle battle;
         public RobotTreeTests(RobotBattle battle) { this.battle = battle; }
+
+        [Fact]
+        public void EnabledRobotsWalkAndTheServerCreditsThePaintTheyReportUnderTheirIds()
+        {
+            List<AIPlayer> robots = battle.Module.GetRobots();
+            robots.ForEach(r => r.Enabled = true);
+            var start = robots.ToDictionary(r => r, r => r.GetRole().position);
+            var score = robots.ToDictionary(r => r, r => r.GetRole().property.mmo_user.getScore());
+            for (int i = 0; i < 3000 && robots.Any(r => r.GetRole().position == start[r] || r.GetRole().property.mmo_user.getScore() == score[r]); i++)
+                battle.Player.Frames(1);
+            Assert.All(robots, r => Assert.NotEqual(start[r], r.GetRole().position));
+            Assert.All(robots, r => Assert.True(r.GetRole().property.mmo_user.getScore() > score[r], r.GetName()));
+        }
 
         [Fact]
         public void DeadRobotResetsItsWalkAndWaitsThirtyFramesBeforeActingAgain()
