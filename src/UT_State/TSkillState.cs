@@ -242,11 +242,11 @@ namespace UT_State
 				// motion waits for the skill's fireTime.
 				if (m_owner.IsState<TSkillState>() && num != m_dSkill.id)
 				{
-					m_owner.Play(motion);
+					m_owner.Play(motion, true);
 				}
 				else if (m_owner.IsState<TSkillState>())
 				{
-					m_owner.Play(motion);
+					m_owner.Play(motion, true);
 				}
 				else
 				{

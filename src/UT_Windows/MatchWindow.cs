@@ -35,13 +35,13 @@ namespace UT_Windows
         }
         private void OnClick_btn_quit(Button button, params object[] args)
         {
+            (m_module as UT_Modules.MatchModule).Hide();
             BattleControllerModule module = Module.FindModule<BattleControllerModule>();
             if (module != null)
             {
                 // false is passed here, while the end-of-match OK button passes true.
                 module.QuitBattle(false);
             }
-            this.Hide();
         }
     }
 }

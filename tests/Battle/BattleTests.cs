@@ -63,5 +63,37 @@ namespace Tests.Battle
                 game.Quit();
             }
         }
+
+        [Fact]
+        public void PaintingWhileMovingFillsTheTrickWhichThenCastsForOthersToSee()
+        {
+            using (var server = Servers.Start(duration: 60, wait: 2))
+            using (var game = Fight(server))
+            {
+                game.Screen("txt_matchNum  Text: 1/6", 300);
+                using (var rival = new RawUser(server, "Rival"))
+                {
+                    int me = rival.LoadWithRobots("Player");
+                    game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
+                    Assert.Equal("Button (not interactable)", Shown(game, "InGameSyncWindow/Skill/trick"));
+                    Assert.Equal("Image: - fill 0", Shown(game, "Skill/trick/mask"));
+                    // spraying sideways while walking paints fresh ground: the server's Power fills the mask
+                    game.Send("drag Joystick/JMove 0 80", "drag Joystick/JFire 80 0", "frames 100", "pointer Joystick/JMove up", "drag Joystick/JMove 80 0");
+                    game.Send("pointer Joystick/JFire up", "drag Joystick/JFire 0 -80");
+                    for (int i = 0; Shown(game, "InGameSyncWindow/Skill/trick") != "Button"; i++)
+                    {
+                        Assert.True(i < 20, "the trick never filled: " + Shown(game, "Skill/trick/mask"));
+                        game.Send("frames 10", "screen");
+                        game.Expect("IMGUI:");
+                        game.Expect("Skill/trick/mask");
+                    }
+                    Assert.Equal("Image: -", Shown(game, "Skill/trick/mask"));
+                    game.Send("pointer Joystick/JMove up", "pointer Joystick/JFire up", "frames 40", "click Skill/trick", "frames 5");
+                    rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
+                }
+                Assert.DoesNotContain("Exception", game.Output);
+                game.Quit();
+            }
+        }
     }
 }

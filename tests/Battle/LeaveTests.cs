@@ -7,7 +7,7 @@ namespace Tests.Battle
     public class LeaveTests
     {
         [Fact]
-        public void QuitOnTheMatchWindowGoesBackToSelectRole()
+        public void QuitOnTheMatchWindowGoesBackToSelectRoleWhereFightWorksAgain()
         {
             using (var server = Servers.Start(wait: 60))
             using (var game = Fight(server))
@@ -19,6 +19,13 @@ namespace Tests.Battle
                 game.Expect("SelectRoleWindow/layer_equip/img_equip");
                 Assert.DoesNotContain("MatchWindow", game.Output.Substring(game.Output.LastIndexOf("IMGUI:")));
                 Assert.Contains("Disconnect.process", game.Output);
+                game.Screen("SelectRoleWindow/btn_fight  Button", 10);
+                game.Send("click btn_fight");
+                Logged(game, "onSmartFoxLogin: username:Player", 2);
+                game.Screen("MatchWindow/txt_matchNum  Text: 1/6", 300);
+                // quitting while still "Connecting" (no battle controller yet) gives Fight back too
+                game.Send("click btn_quit", "click btn_fight", "click btn_quit");
+                game.Screen("SelectRoleWindow/btn_fight  Button", 1);
                 game.Quit();
             }
         }
