@@ -14,8 +14,7 @@ namespace Tests.Library
         /// <summary>A fresh world; the engine stand-in finds data/ from the working directory, which must be the repository.</summary>
         internal static StandInPlayer World(TextWriter output = null)
         {
-            Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
-            return new StandInPlayer(output ?? TextWriter.Null);
+            return Support.InProcess.World(output);
         }
         /// <summary>A fresh world and the map tables, loaded once (as GameModule.OnLoad does).</summary>
         internal static StandInPlayer Player()

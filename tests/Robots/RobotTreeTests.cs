@@ -24,11 +24,7 @@ namespace Tests.Robots
         public RobotBattle()
         {
             server = Servers.Start(duration: 600, respawn: 1);
-            // Another test may have run the game in this process before: its singletons go, as they would with a new process.
-            foreach (Type t in typeof(global::Game).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
-                typeof(Singleton<>).MakeGenericType(t).GetField("m_Singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
-            Player = new StandInPlayer(Log);
+            Player = Support.InProcess.World(Log);
             Player.Start(typeof(global::Game).Assembly, new[] { "Game", "CyneTra.AdjustManuallyStarter" }, "useLua=false", "useRemote=false",
                 "httpEndpoint=" + server.Endpoint, "cfgURL=" + server.CdnUrl);
             Assert.True(Player.Until("btn_fight", 3000), Log.ToString());

@@ -17,12 +17,11 @@ namespace Tests.Start
         {
             string cwd = Directory.GetCurrentDirectory();
             SynchronizationContext context = SynchronizationContext.Current;
-            Directory.SetCurrentDirectory(GamePlayer.RepositoryRoot());
             try
             {
                 using (var server = Servers.Start())
                 {
-                    var player = new StandInPlayer(TextWriter.Null);
+                    var player = Support.InProcess.World();
                     player.Start(typeof(Game).Assembly, "Game", "useLua=false", "useRemote=false", "httpEndpoint=" + server.Endpoint, "cfgURL=" + server.CdnUrl);
                     Assert.True(player.Until("ver:", 300));
                     player.Frames(2);
