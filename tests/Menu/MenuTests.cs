@@ -33,6 +33,13 @@ namespace Tests.Menu
             return screen;
         }
 
+        /// <summary>The count printed under a command's label in the room window's table, 0 when it is not listed.</summary>
+        static int Count(string screen, string command)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(screen, "label: " + command + "\n    label: (\\d+)");
+            return match.Success ? int.Parse(match.Groups[1].Value) : 0;
+        }
+
         /// <summary>A folder of its own put in an environment variable the game process inherits; put back on dispose.</summary>
         sealed class Env : IDisposable
         {
@@ -274,7 +281,8 @@ namespace Tests.Menu
                 Assert.Matches(@"label: 平均延迟：\d+ms\n    label: 延迟范围：\[\d+,\d+\]ms", screen);
                 Assert.Matches(@"grid: \[发送\] \| 接收\n(    label: \w+\n    label: \d+\n)*    label: c2c_move\n    label: [1-9]\d*", screen);
                 game.Send("click 清空指令统计");
-                Assert.DoesNotContain("c2c_move", Look(game, "grid: [发送] | 接收"));
+                // Robots may send a move or two in the frames before the screen is printed; what was counted is gone.
+                Assert.True(Count(Look(game, "grid: [发送] | 接收"), "c2c_move") < Count(screen, "c2c_move"));
                 game.Send("click 显示所有窗口");
                 screen = Look(game, "toggle [ ] 显示所有窗口");
                 Assert.DoesNotContain("InGameUIWindow", screen);
