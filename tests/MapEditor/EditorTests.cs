@@ -54,11 +54,7 @@ namespace Tests.MapEditor
         /// <summary>Runs a frame, then frames until text is on the screen; returns that whole screen.</summary>
         static string Look(GamePlayer player, string until, int frames = 300)
         {
-            player.Send("frames 1", "until " + until + " " + frames, "screen", "until ~end 0");
-            player.Expect("not found: ~end");
-            string output = player.Output;
-            int end = output.LastIndexOf("not found: ~end");
-            string screen = output.Substring(0, end).Substring(output.LastIndexOf("IMGUI:", end));
+            string screen = player.Look("frames 1", "until " + until + " " + frames);
             Assert.Contains(until, screen);
             return screen;
         }

@@ -24,11 +24,7 @@ namespace Tests.Menu
         /// is on the screen; returns that whole screen.</summary>
         static string Look(GamePlayer game, string until, int frames = 3000)
         {
-            game.Send("frames 2", "until " + until + " " + frames, "screen", "until ~end 0");
-            game.Expect("not found: ~end");
-            string output = game.Output;
-            int end = output.LastIndexOf("not found: ~end");
-            string screen = output.Substring(0, end).Substring(output.LastIndexOf("IMGUI:", end));
+            string screen = game.Look("frames 2", "until " + until + " " + frames);
             Assert.Contains(until, screen);
             return screen;
         }

@@ -26,18 +26,6 @@ namespace Tests.Paint
             return faction;
         }
 
-        /// <summary>Runs the commands, then returns the screen printed after them.</summary>
-        static string Look(GamePlayer game, params string[] commands)
-        {
-            game.Send(commands);
-            game.Send("screen", "until end-of-screen 0");
-            game.Expect("not found: end-of-screen");
-            string output = game.Output;
-            int end = output.LastIndexOf("not found: end-of-screen");
-            int start = output.LastIndexOf("IMGUI:", end);
-            return output.Substring(start, end - start);
-        }
-
         static int Number(string screen, string pattern)
         {
             Match m = Regex.Match(screen, pattern);
@@ -52,8 +40,8 @@ namespace Tests.Paint
             using (var game = GamePlayer.Game(server))
             {
                 string colour = Fight(game) == "Red" ? "#EB3C50" : "#2882F0";
-                Assert.Equal(0, Number(Look(game), @"ImageScoreBg/Text  Text: (\d+) P"));
-                string screen = Look(game, "drag JMove 0 60", "drag JFire 0 60", "frames 100", "key F9", "frames 1");
+                Assert.Equal(0, Number(game.Look(), @"ImageScoreBg/Text  Text: (\d+) P"));
+                string screen = game.Look("drag JMove 0 60", "drag JFire 0 60", "frames 100", "key F9", "frames 1");
                 Assert.True(Number(screen, @"ImageScoreBg/Text  Text: (\d+) P") > 0, screen);
                 // F9: four lines a tile of the 46×40 grid, white where unpainted
                 Assert.True(Number(screen, "lines " + colour + @" (\d+)") > 0, screen);
@@ -61,7 +49,7 @@ namespace Tests.Paint
                 foreach (Match m in Regex.Matches(Regex.Match(screen, "GL: .*").Value, @"lines \S+ (\d+)")) lines += int.Parse(m.Groups[1].Value);
                 Assert.Equal(4 * 46 * 40, lines);
                 Assert.True(Number(screen, @"lines white (\d+)") > 0, screen);
-                Assert.DoesNotContain("GL:", Look(game, "key F9", "frames 2"));
+                Assert.DoesNotContain("GL:", game.Look("key F9", "frames 2"));
                 game.Quit();
             }
         }
@@ -92,11 +80,11 @@ namespace Tests.Paint
             using (var game = GamePlayer.Game(server))
             {
                 Fight(game);
-                string screen = Look(game, "frames 100", "key F7", "frames 1", "click 喷涂", "frames 2");
+                string screen = game.Look("frames 100", "key F7", "frames 1", "click 喷涂", "frames 2");
                 Assert.Contains("window \"喷涂状态\"", screen);
                 int paints = Number(screen, @"label: Ground\s+label: :(\d+)/\d+");
                 Assert.True(paints > 0 && Number(screen, @"label: Ground\s+label: :\d+/(\d+)") > 0, screen);
-                Assert.True(Number(Look(game, "click 清空日志", "frames 2"), @"label: Ground\s+label: :(\d+)/") < paints);
+                Assert.True(Number(game.Look("click 清空日志", "frames 2"), @"label: Ground\s+label: :(\d+)/") < paints);
                 game.Send("click 退出绘制场景");
                 game.Screen("text_alert_content  Text: Network Disconnected. The battle has ended.");
                 game.Send("click btn_positive");

@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using GameServerStub;
+using Xunit;
 
 namespace Tests.Start
 {
@@ -35,13 +36,10 @@ namespace Tests.Start
         /// <summary>Runs frames until text is on the screen and returns that whole screen.</summary>
         public static string Screen(GamePlayer game, string until, int frames = 3000)
         {
-            const string end = "(end of screen)";
-            game.Screen(until, frames);
-            game.Send("until " + end + " 0");
-            game.Expect("not found: " + end);
-            string output = game.Output;
-            int from = output.LastIndexOf("IMGUI:");
-            return output.Substring(from, output.LastIndexOf("not found: " + end) - from);
+            string screen = game.Look("until " + until + " " + frames);
+            Assert.Contains(until, screen);
+            game.Send("frames 1");
+            return screen;
         }
     }
 }

@@ -81,6 +81,18 @@ namespace Tests
             return found;
         }
 
+        /// <summary>Runs the commands, prints the screen and returns it whole.</summary>
+        public string Look(params string[] commands)
+        {
+            Send(commands);
+            Send("screen", "until ~end 0");
+            Expect("not found: ~end");
+            string output = Output;
+            int end = output.LastIndexOf("not found: ~end");
+            int start = output.LastIndexOf("IMGUI:", end);
+            return output.Substring(start, end - start);
+        }
+
         public string Output { get { lock (lines) return string.Join("\n", lines); } }
 
         public void Quit()
