@@ -973,9 +973,7 @@ namespace CyneTra
             if (m_current != null)
             {
                 int xMin, xMax, zMin, zMax;
-                // The sizes are passed already reduced by one and then reduced by one again inside
-                // GetBoundary, so the last row and column are never drawn.
-                m_current.GetBoundary(x, z, w, h, m_current.m_grid.width - 1, m_current.m_grid.height - 1, out xMin, out xMax, out zMin, out zMax);
+                m_current.GetBoundary(x, z, w, h, m_current.m_grid.width, m_current.m_grid.height, out xMin, out xMax, out zMin, out zMax);
 
                 Color defaultColor = color;
                 float oX = 0, oY = 1, oZ = 0, oW = 1;

@@ -218,7 +218,7 @@ namespace UT_MapEditor
         {
             int xFrom, zFrom, xTo, zTo;
             GetBoundary(x, z, width, height,
-                m_editData.width - 1, m_editData.height - 1, out xFrom, out xTo, out zFrom, out zTo);
+                m_editData.width, m_editData.height, out xFrom, out xTo, out zFrom, out zTo);
             Color srcColor = color;
             float sx = 0.0f;
             float sz = 1.0f;
@@ -278,7 +278,7 @@ namespace UT_MapEditor
         {
             int xFrom, zFrom, xTo, zTo;
             GetBoundary(x, z, width, height,
-                m_editData.width - 1, m_editData.height - 1, out xFrom, out xTo, out zFrom, out zTo);
+                m_editData.width, m_editData.height, out xFrom, out xTo, out zFrom, out zTo);
             GL.Begin(GL.QUADS);
             GL.Color(color);
             for (int i = xFrom; i <= xTo; ++i)
@@ -295,7 +295,7 @@ namespace UT_MapEditor
         {
             int xFrom, zFrom, xTo, zTo;
             GetBoundary(x, z, UT_Tool.EditWindow.SelectArea, UT_Tool.EditWindow.SelectArea,
-                m_editData.width - 1, m_editData.height - 1, out xFrom, out xTo, out zFrom, out zTo);
+                m_editData.width, m_editData.height, out xFrom, out xTo, out zFrom, out zTo);
 
             for (int i = xFrom; i <= xTo; ++i)
             {

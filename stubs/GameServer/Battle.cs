@@ -293,7 +293,7 @@ namespace GameServerStub
                     }
                     s.Joined = true;
                     Send(s, Obj("c", "join"));
-                    Send(s, Prox(r.Visible, new Player[0]));
+                    Send(s, Prox(r.Visible.OrderBy(p => p != s.Player), new Player[0]));   // its own user first, as the client needs
                     Broadcast(r, Prox(new[] { s.Player }, new Player[0]), s);
                     if (r.Players.Count == r.Model * 2 && r.Visible.Count() == r.Players.Count) r.Phase = Phase.Loading;
                     else if (r.FillAt == double.MaxValue) r.FillAt = Now + (r.Debug ? 0 : Options.Wait);
@@ -335,6 +335,8 @@ namespace GameServerStub
                     goto case "c2c_skill";
                 case "c2c_skill":
                     Broadcast(r, Ext(cmd, data), s);
+                    int trick;
+                    if (cmd == "c2c_skill" && Tricks.TryGetValue(who.Vars.GetInt("Avatar"), out trick) && data.GetInt("Skillid") == trick) SetVars(r, who, "Power", 0);
                     return;
                 case "c2c_BattleLoaded":
                     Broadcast(r, Ext(cmd, data));

@@ -3,12 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace GameServerStub
 {
@@ -177,6 +179,24 @@ namespace GameServerStub
                     default:
                         return Error("unknown cmd " + name);
                 }
+        }
+
+        static Dictionary<int, int> sTricks;
+        /// <summary>Each role's trick skill, from the game's data/Config/Xml/role.xml (looked for up from the working folder, then the program's).</summary>
+        static Dictionary<int, int> Tricks
+        {
+            get
+            {
+                if (sTricks != null) return sTricks;
+                foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                    for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                    {
+                        string file = Path.Combine(d.FullName, "data", "Config", "Xml", "role.xml");
+                        if (File.Exists(file))
+                            return sTricks = XDocument.Load(file).Root.Elements("role").ToDictionary(e => (int)e.Attribute("id"), e => (int)e.Attribute("trick"));
+                    }
+                throw new FileNotFoundException("data/Config/Xml/role.xml not found");
+            }
         }
 
         bool KnownUid(JsonNode cmd, out int uid) { return int.TryParse(cmd["uid"]?.ToString(), out uid) && mPoints.ContainsKey(uid); }

@@ -65,6 +65,31 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void JoiningARoomAnotherUserJoinedFirstReachesTheBattleAndSeesThatUserMove()
+        {
+            using (var server = Servers.Start(duration: 60, wait: 5))
+            using (var game = GamePlayer.Game(server))
+            {
+                game.Screen("SelectRoleWindow/btn_fight");
+                // the rival takes the game's role, so that both roles load alike in the order the server lists their users
+                using (var rival = new RawUser(server, "Rival", 2))
+                {
+                    rival.Wait(m => m.GetUtfString("c") == "join");
+                    game.Send("click btn_fight");
+                    game.Screen("txt_matchNum  Text: 2/6", 300);
+                    rival.LoadWithRobots("Player");
+                    game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
+                    game.Send("key F7", "frames 2", "click 状态", "frames 2", "type 1 " + rival.Id);
+                    game.Screen("位置:[9,13]", 10);
+                    rival.Ext("c2c_stop", "Playerid", rival.Id, "X", 12f, "Z", 13f, "Fwdfacex", 1f, "Fwdfacez", 0f, "Movespeed", 5f, "FactionFactor", 0, "Time", 0L);
+                    game.Screen("位置:[12,13]", 300);
+                    Assert.DoesNotContain("Exception", game.Output);
+                    game.Quit();
+                }
+            }
+        }
+
+        [Fact]
         public void PaintingWhileMovingFillsTheTrickWhichThenCastsForOthersToSee()
         {
             using (var server = Servers.Start(duration: 60, wait: 2))
@@ -90,6 +115,24 @@ namespace Tests.Battle
                     Assert.Equal("Image: -", Shown(game, "Skill/trick/mask"));
                     game.Send("pointer Joystick/JMove up", "pointer Joystick/JFire up", "frames 40", "click Skill/trick", "frames 5");
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1206);
+                    // the cast empties the server's Power: a short burst of new paint fills the trick again from empty
+                    game.Send("frames 60", "screen");
+                    game.Expect("IMGUI:");
+                    game.Expect("ImageScoreBg/Text");
+                    string score = Shown(game, "ImageScoreBg/Text");
+                    game.Send("drag Joystick/JMove -80 0", "drag Joystick/JFire 0 -80");
+                    for (int i = 0; Shown(game, "ImageScoreBg/Text") == score; i++)
+                    {
+                        Assert.True(i < 20, "the burst painted nothing");
+                        game.Send("frames 5", "screen");
+                        game.Expect("IMGUI:");
+                        game.Expect("ImageScoreBg/Text");
+                    }
+                    game.Send("pointer Joystick/JMove up", "pointer Joystick/JFire up", "frames 30", "screen");
+                    game.Expect("IMGUI:");
+                    game.Expect("Skill/trick/mask");
+                    Assert.Equal("Button (not interactable)", Shown(game, "InGameSyncWindow/Skill/trick"));
+                    Assert.Matches(@"^Image: - fill 0\.\d+$", Shown(game, "Skill/trick/mask"));
                 }
                 Assert.DoesNotContain("Exception", game.Output);
                 game.Quit();

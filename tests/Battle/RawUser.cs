@@ -20,14 +20,14 @@ namespace Tests.Battle
         public readonly string Name;
         public readonly List<int> Robots = new List<int>();
 
-        public RawUser(GameServerStub.GameServer server, string name)
+        public RawUser(GameServerStub.GameServer server, string name, int role = 1)
         {
             Name = name;
             tcp = new TcpClient("127.0.0.1", server.BattlePort);
             stream = tcp.GetStream();
             new Thread(() => { try { for (SFSObject m; (m = Wire.Read(stream)) != null; ) lock (got) { got.Add(m); Monitor.PulseAll(got); } } catch (IOException) { } catch (ObjectDisposedException) { } }) { IsBackground = true }.Start();
             var d = new SFSObject();
-            d.PutInt("model", 3); d.PutInt("gameuid", 0); d.PutInt("role", 1);
+            d.PutInt("model", 3); d.PutInt("gameuid", 0); d.PutInt("role", role);
             Send("login", "u", name, "p", "", "z", server.Options.Zone, "d", d);
             var login = Wait(m => m.GetUtfString("c") == "login");
             Id = login.GetSFSObject("u").GetSFSObject("v").GetInt("Id");

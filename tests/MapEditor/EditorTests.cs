@@ -168,12 +168,21 @@ namespace Tests.MapEditor
                 for (int z = 0; z < 40; z++) for (int x = 0; x < 46; x++) Assert.Equal(DatBlock(original, 46, x, z) ? 1 : 0, blocks[z * 46 + x]);
                 editor.Send("click 确认");
                 var cell = Cell(editor, 150, 360);
-                editor.Send("button 0 down", "frames 1", "button 0 up", "mouse 640 360", "frames 1", "click 导出");
+                editor.Send("button 0 down", "frames 1", "button 0 up");
+                // walked to the far corner, the clearing brush (E) on the last cell reaches the last column and row
+                editor.Send("mouse 1250 700", "axis Horizontal 1", "frames 250", "axis Horizontal 0", "axis Vertical 1", "frames 40", "axis Vertical 0", "frames 5");
+                Assert.Equal((45, 39), Cell(editor, 690, 440));
+                editor.Send("key E", "frames 1", "key F8", "frames 1", "button 0 down", "frames 1", "button 0 up", "frames 1", "key F8", "frames 1", "click 保存");
+                Look(editor, "保存成功");
+                var corner = new[] { (44, 38), (45, 38), (44, 39), (45, 39) };
+                Assert.All(corner, c => Assert.Equal(0, Blocks(1)[c.Item2 * 46 + c.Item1]));
+                editor.Send("click 确认", "mouse 640 360", "frames 1", "click 导出");
                 Look(editor, "导出地图【map_001】");
                 byte[] dat = File.ReadAllBytes(Dat);
                 Assert.True(DatBlock(dat, 46, cell.x, cell.z) && DatBlock(dat, 46, cell.x + 1, cell.z - 1));
+                Assert.All(corner, c => Assert.False(DatBlock(dat, 46, c.Item1, c.Item2)));
                 for (int z = 0; z < 40; z++) for (int x = 0; x < 46; x++)
-                        if (Math.Abs(x - cell.x) > 1 || Math.Abs(z - cell.z) > 1) Assert.Equal(DatBlock(original, 46, x, z), DatBlock(dat, 46, x, z));
+                        if ((Math.Abs(x - cell.x) > 1 || Math.Abs(z - cell.z) > 1) && !corner.Contains((x, z))) Assert.Equal(DatBlock(original, 46, x, z), DatBlock(dat, 46, x, z));
             }
             finally { File.WriteAllBytes(Dat, original); }
         }
