@@ -100,6 +100,7 @@ namespace Tests.Battle
                 {
                     int me = rival.LoadWithRobots("Player");
                     game.Screen("ImageTimerBg/Text  Text: 00:5", 2000);
+                    game.Screen("Skill/trick/mask", 300);
                     Assert.Equal("Button (not interactable)", Shown(game, "InGameSyncWindow/Skill/trick"));
                     Assert.Equal("Image: - fill 0", Shown(game, "Skill/trick/mask"));
                     // spraying sideways while walking paints fresh ground: the server's Power fills the mask

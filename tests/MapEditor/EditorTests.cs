@@ -169,7 +169,9 @@ namespace Tests.MapEditor
                 editor.Send("click 确认");
                 var cell = Cell(editor, 150, 360);
                 editor.Send("button 0 down", "frames 1", "button 0 up");
-                // walked to the far corner, the clearing brush (E) on the last cell reaches the last column and row
+                // walked to the far corner, the clearing brush (E) on the last cell reaches the last column and row;
+                // the camera window first sets the yaw the walk is measured in (the camera keeps the last one saved)
+                editor.Send("click 摇杆控制器", "frames 2", "slide 6 -35", "frames 2", "click 摇杆控制器", "frames 30");
                 editor.Send("mouse 1250 700", "axis Horizontal 1", "frames 250", "axis Horizontal 0", "axis Vertical 1", "frames 40", "axis Vertical 0", "frames 5");
                 Assert.Equal((45, 39), Cell(editor, 690, 440));
                 editor.Send("key E", "frames 1", "key F8", "frames 1", "button 0 down", "frames 1", "button 0 up", "frames 1", "key F8", "frames 1", "click 保存");
