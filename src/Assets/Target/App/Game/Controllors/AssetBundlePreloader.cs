@@ -350,9 +350,10 @@ namespace Assets.Target.App.Game.Controllors
             }
             catch (Exception ex)
             {
-                // A thrown load is logged and returns false without reporting the bundle, so its
-                // slot in mRunningJob is not released.
+                // A thrown load is logged and returns false; the bundle is still reported as
+                // finished so its slot in mRunningJob is released.
                 Debugger.LogException(ex);
+                onBundleResourceLoaded(type, bundbleName);
             }
             return false;
         }
