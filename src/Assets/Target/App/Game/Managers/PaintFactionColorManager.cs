@@ -46,14 +46,15 @@ namespace Assets.Target.App.Game.Managers
 		}
 
 		/// <summary>
-		/// An unknown faction, or a call before Load succeeds, gives white, because TryGetValue
-		/// overwrites result with default only on a miss.
+		/// An unknown faction, or a call before Load succeeds, gives white, because result is
+		/// set back to white after a TryGetValue miss.
 		/// </summary>
 		public Color GetFactionColor(byte faction)
 		{
 			Color result = Color.white;
-			if (mFactionColorMapping.TryGetValue(faction, out result))
+			if (!mFactionColorMapping.TryGetValue(faction, out result))
 			{
+				result = Color.white;
 			}
 			return result;
 		}
@@ -61,8 +62,9 @@ namespace Assets.Target.App.Game.Managers
         public Color GetEffectColor(byte faction)
         {
             Color result = Color.white;
-            if (mEffectColorMapping.TryGetValue(faction, out result))
+            if (!mEffectColorMapping.TryGetValue(faction, out result))
             {
+                result = Color.white;
             }
             return result;
         }
@@ -73,8 +75,9 @@ namespace Assets.Target.App.Game.Managers
 		public Color GetFactionColor(global::com.chameleon.moba.entitys.Faction faction)
 		{
 			Color result = Color.white;
-			if (mFactionColorMapping.TryGetValue((byte)faction, out result))
+			if (!mFactionColorMapping.TryGetValue((byte)faction, out result))
 			{
+				result = Color.white;
 			}
 			return result;
 		}
