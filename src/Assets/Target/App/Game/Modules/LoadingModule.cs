@@ -197,9 +197,9 @@ namespace Assets.Target.App.Game.Modules
             }
             // Login counts as done once "uid" is present, even if its value is not a string.
             mLoginDone = true;
-            // "points" is indexed without checking that the key exists. A non-numeric string
+            // "points" is read only when the key exists. A non-numeric string
             // leaves points at 0.
-            JsonData val_points = response.Data["points"];
+            JsonData val_points = keySet.Contains("points") ? response.Data["points"] : null;
             if (val_points != null && val_points.IsString)
             {
                 int points = 0;
