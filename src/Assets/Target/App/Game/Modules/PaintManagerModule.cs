@@ -152,16 +152,16 @@ namespace Assets.Target.App.Game.Modules
         }
 
         /// <summary>
-        /// The min and max passed in are converted from world length to map length again here, even
-        /// though the public caller has already converted them once.
+        /// The min and max passed in are map lengths; the public caller has already converted them
+        /// from world length.
         /// </summary>
         protected Vector2? getNearestFactionPositionWithForward(int mapPosX, int mapPosY
             , FactionFilter factionFilter, int min, int max, Vector2? forward)
         {
             float threshold = 0.5f;
             Vector2 dir = Vector2.zero;
-            int minMapSpanRange = Mathf.FloorToInt(mMarkMgr.WorldLength2MapLength(min));
-            int maxMapSpanRange = Mathf.CeilToInt(mMarkMgr.WorldLength2MapLength(max));
+            int minMapSpanRange = min;
+            int maxMapSpanRange = max;
             foreach (Vector2 tile in mMarkMgr.GetTileAround(mapPosX, mapPosY, minMapSpanRange, maxMapSpanRange, false))
             {
                 if (forward.HasValue)
