@@ -192,8 +192,14 @@ namespace Assets.Target.App.Game.Network.Http
             
             // The callback runs before the flag is cleared, so a command sent from inside it waits
             // for a later ProcessCommands call.
-            command.notifyResponse (response);
-            mHandlingCommand = false;
+            try
+            {
+                command.notifyResponse (response);
+            }
+            finally
+            {
+                mHandlingCommand = false;
+            }
         }
     }
 }
