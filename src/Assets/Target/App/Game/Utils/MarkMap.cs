@@ -26,6 +26,8 @@ namespace Assets.Target.App.Game.Utils
         protected int getIndexByPos(int x, int y)
         {
             // Row-major layout. Example: Width 10, (3, 2) gives index 23.
+            if (x < 0 || x >= this.Width)
+                return -1;
             return (y * this.Width + x);
         }
 
