@@ -215,7 +215,7 @@ namespace BradeMex
                 value += 360f;
             }
 
-            value %= 180f;
+            value %= 360f;
             return value;
         }
 
