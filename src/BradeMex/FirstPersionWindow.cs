@@ -59,7 +59,7 @@ namespace BradeMex
                         // Reset reads restoreData, which the constructor filled with the original
                         // arguments. Changes made with the sliders never touch restoreData, so
                         // reset always returns to the constructed value.
-                        iController.m_CameraPitchDegree = GUILayout.HorizontalSlider(iController.restoreData.m_CameraPitchDegree, -180.0f, 180.0f);
+                        iController.m_CameraPitchDegree = iController.restoreData.m_CameraPitchDegree;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -76,7 +76,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_YawSpeed = GUILayout.HorizontalSlider(iController.restoreData.m_YawSpeed, 0.0f, 1.0f);
+                        iController.m_YawSpeed = iController.restoreData.m_YawSpeed;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -91,7 +91,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_PitchSpeed = GUILayout.HorizontalSlider(iController.restoreData.m_PitchSpeed, 0.0f, 1.0f);
+                        iController.m_PitchSpeed = iController.restoreData.m_PitchSpeed;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -108,7 +108,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_XOffset = GUILayout.HorizontalSlider(iController.restoreData.m_XOffset, -1.0f, 1.0f);
+                        iController.m_XOffset = iController.restoreData.m_XOffset;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -123,7 +123,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_YOffset = GUILayout.HorizontalSlider(iController.restoreData.m_YOffset, -1.0f, 1.0f);
+                        iController.m_YOffset = iController.restoreData.m_YOffset;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -138,7 +138,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_ZOffset = GUILayout.HorizontalSlider(iController.restoreData.m_ZOffset, -1.0f, 1.0f);
+                        iController.m_ZOffset = iController.restoreData.m_ZOffset;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -157,7 +157,7 @@ namespace BradeMex
                     {
                         // The reset assigns the stored lower limit directly, without the Mathf.Min
                         // check against m_MaxYaw that the slider row applies.
-                        iController.m_MinYaw = GUILayout.HorizontalSlider(iController.restoreData.m_MinYaw, -180.0f, 180.0f);
+                        iController.m_MinYaw = iController.restoreData.m_MinYaw;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -174,7 +174,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_MaxYaw = GUILayout.HorizontalSlider(iController.restoreData.m_MaxYaw, -180.0f, 180.0f);
+                        iController.m_MaxYaw = iController.restoreData.m_MaxYaw;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -191,7 +191,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_MinPitch = GUILayout.HorizontalSlider(iController.restoreData.m_MinPitch, -180.0f, 180.0f);
+                        iController.m_MinPitch = iController.restoreData.m_MinPitch;
                     }
                 }
                 GUILayout.EndHorizontal();
@@ -208,7 +208,7 @@ namespace BradeMex
                     // 复位按钮
                     if (GUILayout.Button("重置", GUILayout.Width(fButtonWidth)))
                     {
-                        iController.m_MaxPitch = GUILayout.HorizontalSlider(iController.restoreData.m_MaxPitch, -180.0f, 180.0f);
+                        iController.m_MaxPitch = iController.restoreData.m_MaxPitch;
                     }
                 }
                 // The camera is recomputed on every render, so offset and pitch edits show at
