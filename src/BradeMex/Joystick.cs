@@ -717,7 +717,7 @@ namespace BradeMex
 
         protected void OnPointerUp(BaseEventData data)
         {
-            if (!m_isOpened || UIWindow.HitTest() != null)
+            if (!m_isTouched && (!m_isOpened || UIWindow.HitTest() != null))
             {
                 return;
             }

@@ -25,6 +25,11 @@ namespace Tests.Battle
                     rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
                     game.Send("pointer Joystick/JMove up", "frames 20");
                     rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me);
+                    // a stick let go over an open tool window stops the role too
+                    game.Send("drag Joystick/JMove 0 80", "frames 20");
+                    rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
+                    game.Send("key F7", "mouse 640 360", "frames 2", "pointer Joystick/JMove up", "frames 20", "key F7", "mouse 0 0", "frames 2");
+                    rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me, 5);
                     game.Send("pointer sneak down", "frames 10");
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
                     game.Send("pointer sneak up", "frames 10", "axis Horizontal 1", "frames 20");
