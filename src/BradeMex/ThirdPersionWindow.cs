@@ -43,7 +43,7 @@ namespace BradeMex
                 third.m_MoveSpeed = GUILayout.HorizontalSlider(third.m_MoveSpeed, 0, 30);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_MoveSpeed = GUILayout.HorizontalSlider(third.restoreData.m_MoveSpeed, 0, 30);
+                    third.m_MoveSpeed = third.restoreData.m_MoveSpeed;
                 }
                 GUILayout.EndHorizontal();
                 GUILayout.BeginHorizontal();
@@ -51,7 +51,7 @@ namespace BradeMex
                 third.m_RotateSpeed = GUILayout.HorizontalSlider(third.m_RotateSpeed, 0, 100);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_RotateSpeed = GUILayout.HorizontalSlider(third.restoreData.m_RotateSpeed, 0, 100);
+                    third.m_RotateSpeed = third.restoreData.m_RotateSpeed;
                 }
                 GUILayout.EndHorizontal();
 
@@ -62,7 +62,7 @@ namespace BradeMex
                 third.m_CameraSpeed = GUILayout.HorizontalSlider(third.m_CameraSpeed, 10, 50);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_CameraSpeed = GUILayout.HorizontalSlider(third.restoreData.m_CameraSpeed, 10, 50);
+                    third.m_CameraSpeed = third.restoreData.m_CameraSpeed;
                 }
                 GUILayout.EndHorizontal();
 
@@ -75,7 +75,7 @@ namespace BradeMex
                 float yaw = GUILayout.HorizontalSlider(third.m_CameraYawDegree, -180, 180);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    yaw = GUILayout.HorizontalSlider(third.restoreData.m_CameraYawDegree, -180, 180);
+                    yaw = third.restoreData.m_CameraYawDegree;
                 }
                 GUILayout.EndHorizontal();
 
@@ -86,7 +86,7 @@ namespace BradeMex
                 float pitch = GUILayout.HorizontalSlider(third.m_CameraPitchDegree, third.min_pitch, third.max_pitch);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    pitch = GUILayout.HorizontalSlider(third.restoreData.m_CameraPitchDegree, third.min_pitch, third.max_pitch);
+                    pitch = third.restoreData.m_CameraPitchDegree;
                 }
                 GUILayout.EndHorizontal();
 
@@ -97,7 +97,7 @@ namespace BradeMex
                 float dis = GUILayout.HorizontalSlider(third.m_Distance, third.min_distance, third.max_distance);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    dis = GUILayout.HorizontalSlider(third.restoreData.m_Distance, third.min_distance, third.max_distance);
+                    dis = third.restoreData.m_Distance;
                 }
                 GUILayout.EndHorizontal();
                 // Yaw, pitch and distance are only applied here, together, after all three rows
@@ -110,7 +110,7 @@ namespace BradeMex
                 third.m_Horizontal = GUILayout.HorizontalSlider(third.m_Horizontal, -10, 10);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_Horizontal = GUILayout.HorizontalSlider(third.restoreData.m_Horizontal, -10, 10);
+                    third.m_Horizontal = third.restoreData.m_Horizontal;
                 }
                 GUILayout.EndHorizontal();
 
@@ -119,7 +119,7 @@ namespace BradeMex
                 third.m_Vertical = GUILayout.HorizontalSlider(third.m_Vertical, 0, 10);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_Vertical = GUILayout.HorizontalSlider(third.restoreData.m_Vertical, 0, 10);
+                    third.m_Vertical = third.restoreData.m_Vertical;
                 }
                 GUILayout.EndHorizontal();
 
@@ -128,7 +128,7 @@ namespace BradeMex
                 third.m_DebugSpeed = GUILayout.HorizontalSlider(third.m_DebugSpeed, 0, 10);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_DebugSpeed = GUILayout.HorizontalSlider(third.restoreData.m_DebugSpeed, 0, 10);
+                    third.m_DebugSpeed = third.restoreData.m_DebugSpeed;
                 }
                 GUILayout.EndHorizontal();
 
@@ -138,7 +138,7 @@ namespace BradeMex
                 third.m_smoothTime = GUILayout.HorizontalSlider(third.m_smoothTime, 0, 1);
                 if (GUILayout.Button("重置", GUILayout.Width(restoreWidth)))
                 {
-                    third.m_smoothTime = GUILayout.HorizontalSlider(third.restoreData.m_smoothTime, 0, 1);
+                    third.m_smoothTime = third.restoreData.m_smoothTime;
                 }
                 GUILayout.EndHorizontal();
 
