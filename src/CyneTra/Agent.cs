@@ -773,8 +773,10 @@ namespace CyneTra
 				}
 				else
 				{
-					//从管理器移除
-					Destroy();
+					//释放未挂接的物体
+					OnDestroy();
+					Helper.DestroyGameObject(ref m_realObject);
+					Helper.DestroyGameObject(ref m_fakerObject);
 				}
 			}
 			return m_isCreated;
@@ -1768,7 +1770,7 @@ namespace CyneTra
 
 		public string GetPathByComponment(Component cmpTarget)
 		{
-			return GetPathByGameObject(cmpTarget.gameObject);
+			return (cmpTarget != null) ? GetPathByGameObject(cmpTarget.gameObject) : null;
 		}
 		#endregion
 
