@@ -63,8 +63,8 @@ namespace CyneTra
         {
             base.OnCreate();
 
-            // The bind script is looked up under "body"; a missing one makes OnUpdate fail, since
-            // it is not null-checked there.
+            // The bind script is looked up under "body"; a missing one is skipped in OnUpdate
+            // and logged by Play and Stop.
             m_effectBind = GetComponent<EffectBind>("body");
 
             SetLayer("effect");
@@ -74,7 +74,7 @@ namespace CyneTra
 
         protected override void OnUpdate(float deltaTime)
         {
-            if (gameObject != null)
+            if (gameObject != null && m_effectBind != null)
             {
                 // Once the bound duration has run out the effect stops and destroys itself.
                 if (m_effectBind.isEnd)
