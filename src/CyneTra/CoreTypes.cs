@@ -6,7 +6,6 @@ namespace CyneTra
     public enum BindType
     {
         alone,
-        local = alone,
         follow,
         track
     }

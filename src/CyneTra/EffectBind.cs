@@ -50,7 +50,7 @@ namespace CyneTra
 
             if (target != null)
             {
-                if (bindType == BindType.local)
+                if (bindType == BindType.alone)
                 {
                     // Local binding places the effect once at play time and never moves it
                     // afterwards.
@@ -150,7 +150,7 @@ namespace CyneTra
             //跟踪状态
             if (m_duration.isRunning && !m_duration.isEnd)
             {
-                if (bindType != BindType.local)
+                if (bindType != BindType.alone)
                 {
                     if (bindType == BindType.follow)
                     {
