@@ -970,7 +970,7 @@ namespace CyneTra
         /// <param name="color"></param>
         public static void RenderGrid(int x, int z, int w, int h, Color color, float offset = 0.1f, bool force = false)
         {
-            if (m_current != null)
+            if (m_current != null && m_current.m_grid != null)
             {
                 int xMin, xMax, zMin, zMax;
                 m_current.GetBoundary(x, z, w, h, m_current.m_grid.width, m_current.m_grid.height, out xMin, out xMax, out zMin, out zMax);

@@ -98,6 +98,10 @@ namespace Tests.Battle
                     Assert.Contains(int.Parse(m.Groups[1].Value) > int.Parse(m.Groups[2].Value) ? "OverWindow/img_win" : "OverWindow/img_lose", game.Output);
                     game.Send("click btn_ok");
                     game.Screen("SelectRoleWindow/btn_fight", 200);
+                    // the battle map is gone: the pathing grid (F8) draws nothing and does not fail
+                    game.Send("key F8", "frames 5", "key F8", "frames 2", "screen");
+                    game.Expect("uGUI:");
+                    Assert.DoesNotContain("Exception", game.Output);
                     game.Send("click btn_fight");
                 }
                 game.Quit();
