@@ -301,6 +301,8 @@ namespace CyneTra
             EndPoint = transform.position + direction * distance;
             Debug.DrawLine(transform.position, EndPoint, this.rayDefaultColor);
 
+            if (m_layerMaskIndex < 0)
+                m_layerMaskIndex = UnityEngine.LayerMask.NameToLayer(m_layerMask);
             int layerMask = 1 << m_layerMaskIndex;
 
             var ray = new Ray(transform.position, direction);
@@ -310,8 +312,9 @@ namespace CyneTra
             {
                 if (this.m_rayHitBuffer[i].transform.gameObject.layer == m_layerMaskIndex)
                 {
-                    rayHitInfo = this.m_rayHitBuffer[i];
-                    break;
+                    if (!rayHitInfo.HasValue || this.m_rayHitBuffer[i].distance < rayHitInfo.Value.distance)
+                        rayHitInfo = this.m_rayHitBuffer[i];
+                    continue;
                 }
                 Debugger.LogError("Raycast.ray layer not with mask:{0}", this.m_rayHitBuffer[i].transform.name);
             }
