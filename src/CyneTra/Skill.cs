@@ -205,9 +205,8 @@ namespace CyneTra
             {
                 finiteTimer.Stop();
             }
-            // Casts the int cooldown ids to byte and uses them as slot positions; ids above 255 do
-            // not fit a byte and throw at run time.
-            foreach (byte item in m_skillCD.Keys)
+            // Walks the slot positions that have combo timers; Refresh does not change m_comboTime.
+            foreach (byte item in m_comboTime.Keys)
             {
                 Refresh(item);
             }
