@@ -171,7 +171,7 @@ namespace CyneTra
             {
                 // The end phase starts once passed time enters the last m_endTime seconds, e.g.
                 // limit 2 and end 0.5 fire it after 1.5.
-                if (passTime > m_limitTime - m_endTime)
+                if (m_limitTime >= 0 && passTime > m_limitTime - m_endTime)
                 {
                     if (m_endCall != null)
                     {
