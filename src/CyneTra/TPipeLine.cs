@@ -156,18 +156,19 @@ namespace CyneTra
 
             // Only reached when the target was found neither in the queue nor in the parallel
             // list.
-            if (m_RunAction == action)
+            if (m_RunAction != null)
             {
                 if (m_RunAction.RemoveInChild(action))
                 {
                     action.Stop();
+                    return true;
                 }
-                else
+                else if (m_RunAction == action)
                 {
                     m_RunAction.Stop();
                     m_RunAction = null;
+                    return true;
                 }
-                return true;
             }
             return false;
         }
