@@ -61,7 +61,7 @@ namespace CyneTra
                         // An escapeTime of 0 or less never gets here for a span of 0, but any
                         // positive span then divides by zero.
                         long count = spanTime / timer.m_escapeTime;
-                        if (count > 1)
+                        if (count >= 1)
                         {
                             spanTime = timer.m_escapeTime * count;
                         }
