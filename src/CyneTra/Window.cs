@@ -237,8 +237,8 @@ namespace CyneTra
 
         #region 添加/分离控件事件
         /// <summary>
-        /// One wrapper action is kept per callback, so the same callback shared across buttons
-        /// reuses one action and can be removed from each.
+        /// One wrapper action is kept per button, so the same callback shared across buttons
+        /// reports each button with its own arguments.
         /// </summary>
         public bool AttachButton(string goPath, System.Action<Button, object[]> call, params object[] args)
         {
@@ -246,29 +246,25 @@ namespace CyneTra
             Button button = GetComponent<Button>(goPath);
             if (button != null)
             {
-                UnityEngine.Events.UnityAction action;
-                if (!m_buttonListeners.TryGetValue(call, out action))
+                UnityEngine.Events.UnityAction action = () =>
                 {
-                    action = () =>
+                    if (call != null)
                     {
-                        if (call != null)
-                        {
-                            call(button, args);
-                        }
-                    };
-                    m_buttonListeners.Add(call, action);
-                }
+                        call(button, args);
+                    }
+                };
                 button.onClick.AddListener(action);
                 // Dictionary.Add throws if this button already has a callback attached; detach it
                 // first.
                 m_buttonEvents.Add(button, call);
+                m_buttonActions[button] = action;
                 return true;
             }
             return false;
         }
         /// <summary>
-        /// Removes by callback; the wrapper stays in m_buttonListeners so a later attach of the
-        /// same callback reuses it.
+        /// Removes by callback; the button's wrapper is dropped and a later attach creates a new
+        /// one.
         /// </summary>
         public void DetachButton(string goPath, System.Action<Button, object[]> call)
         {
@@ -276,10 +272,12 @@ namespace CyneTra
             if (button != null)
             {
                 UnityEngine.Events.UnityAction action;
-                if (m_buttonListeners.TryGetValue(call, out action))
+                System.Action<Button, object[]> attached;
+                if (m_buttonEvents.TryGetValue(button, out attached) && attached == call && m_buttonActions.TryGetValue(button, out action))
                 {
                     button.onClick.RemoveListener(action);
                     m_buttonEvents.Remove(button);
+                    m_buttonActions.Remove(button);
                 }
             }
         }
@@ -291,12 +289,13 @@ namespace CyneTra
             foreach(var item in m_buttonEvents)
             {
                 UnityEngine.Events.UnityAction action;
-                if (m_buttonListeners.TryGetValue(item.Value, out action))
+                if (m_buttonActions.TryGetValue(item.Key, out action))
                 {
                     item.Key.onClick.RemoveListener(action);
                 }
             }
             m_buttonEvents.Clear();
+            m_buttonActions.Clear();
         }
 
         #endregion
@@ -306,8 +305,8 @@ namespace CyneTra
 
         protected Module m_module;
         //-组件监听事件列表
-        private Dictionary<System.Action<Button, object[]>, UnityEngine.Events.UnityAction> m_buttonListeners = new Dictionary<System.Action<Button, object[]>, UnityEngine.Events.UnityAction>();
         private Dictionary<Button, System.Action<Button, object[]>> m_buttonEvents = new Dictionary<Button, System.Action<Button, object[]>>();
+        private Dictionary<Button, UnityEngine.Events.UnityAction> m_buttonActions = new Dictionary<Button, UnityEngine.Events.UnityAction>();
 
         #endregion
         public Module module { set { m_module = value; } }
