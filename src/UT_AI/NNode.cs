@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using CyneTra;
 using UT_Utility;
@@ -856,15 +857,15 @@ namespace UT_AI
         {
             XmlElement root = current as XmlElement;
             m_name = root.GetAttribute("name");
-            // rect must hold four comma-separated floats; float.Parse uses the current culture, so
-            // a comma decimal separator would break the split.
+            // rect must hold four comma-separated floats, read with the invariant culture so the
+            // decimal separator is always a period.
             string[] rect = root.GetAttribute("rect").Split(',');
             if (m_gNode != null)
                 m_gNode.Adjust(
-                    float.Parse(rect[0]),
-                    float.Parse(rect[1]),
-                    float.Parse(rect[2]),
-                    float.Parse(rect[3]));
+                    float.Parse(rect[0], CultureInfo.InvariantCulture),
+                    float.Parse(rect[1], CultureInfo.InvariantCulture),
+                    float.Parse(rect[2], CultureInfo.InvariantCulture),
+                    float.Parse(rect[3], CultureInfo.InvariantCulture));
             OnLoad(root);
             for (XmlNode child = current.FirstChild; child != null; child = child.NextSibling)
             {
@@ -909,9 +910,9 @@ namespace UT_AI
             XmlElement current = doc.CreateElement(GetType().Name);
             current.SetAttribute("name", name);
             if (m_gNode == null)
-                current.SetAttribute("rect", string.Format("{0},{1},{2},{3}", 0, 0, iconAttribute.width, iconAttribute.height));
+                current.SetAttribute("rect", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", 0, 0, iconAttribute.width, iconAttribute.height));
             else
-                current.SetAttribute("rect", string.Format("{0},{1},{2},{3}", m_gNode.rect.x, m_gNode.rect.y, m_gNode.rect.width, m_gNode.rect.height));
+                current.SetAttribute("rect", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", m_gNode.rect.x, m_gNode.rect.y, m_gNode.rect.width, m_gNode.rect.height));
             OnSave(current);
             parent.AppendChild(current);
             int childCount = m_children.Count;
