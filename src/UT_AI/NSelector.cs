@@ -109,6 +109,24 @@ namespace UT_AI
             return index;
         }
 
+        private bool HasReadyChance()
+        {
+            foreach (DictionaryEntry e in m_readyList)
+            {
+                if (m_Chances[(int)e.Key] > 0f)
+                    return true;
+            }
+            return false;
+        }
+
+        private int FirstReadyIndex()
+        {
+            int index = 0;
+            while (!m_readyList.Contains(index))
+                index++;
+            return index;
+        }
+
         // 调节机会
         private void AdjustChance(int index, float delta)
         {
@@ -197,7 +215,7 @@ namespace UT_AI
                 m_isRandom = UIHelper.ToggleField("是否随机", 50f, m_isRandom);
                 if (m_isRandom)
                 {
-                    if (m_Chances == null)
+                    if (m_Chances == null || m_Chances.Length != childCount)
                         InitChance();
 
                     int count = childCount;
@@ -242,10 +260,9 @@ namespace UT_AI
 
                     if (m_readyList.Count > 0)
                     {
-                        index = RandomIndex();
-                        // Redraws until it hits a child that has not failed yet. A candidate with
-                        // zero weight can only be reached through the index-0 fallback of
-                        // RandomIndex.
+                        index = HasReadyChance() ? RandomIndex() : FirstReadyIndex();
+                        // Redraws until it hits a child that has not failed yet. When every
+                        // candidate left has zero weight, the first one left is taken directly.
                         while (!m_readyList.Contains(index))
                         {
                             index = RandomIndex();

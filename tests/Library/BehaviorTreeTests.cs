@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using UT_AI;
 using Xunit;
@@ -60,6 +61,11 @@ namespace Tests.Library
                 Assert.Equal(EStatus.Ready, Child(tree, 0, 0).status);
                 Assert.Equal(EStatus.Succeeded, Child(tree, 0, 2).status);
             }
+
+            // The weighted child fails and the one left weighs 0: that one is taken, not drawn for ever.
+            tree = Load($"<NSelector name=\"s\" rect=\"0,0,100,50\" isRandom=\"True\" chances=\"0,1000\">{Wait("a", 0)}{Wait("b", 10, Fail)}</NSelector>");
+            Assert.True(Task.Run(() => Run(tree)).Wait(5000));
+            Assert.Equal(EStatus.Succeeded, Child(tree, 0, 0).status);
 
             tree = Load($"<NSequence name=\"q\" rect=\"0,0,100,50\">{Wait("a", 0)}{Wait("b", 10, Fail)}{Wait("c", 20)}</NSequence>");
             Run(tree);
