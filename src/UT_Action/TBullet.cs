@@ -85,7 +85,7 @@ namespace UT_Action
                 // last frame put it.
                 m_isRunning = false;
             }
-            else
+            else if (m_agent != null)
             {
                 m_agent.MoveTo(position);
                 m_agent.Forward(speed);
