@@ -95,8 +95,8 @@ namespace UT_Action
                 float height2 = Helper.GetHeight("ground", m_v3From.x, m_v3From.z);
                 // Gives the phase of an arc already at this height: 1 above ground with strength 2
                 // gives asin 0.5, so floatTime is hitTime/6. A height above ground greater than
-                // the strength yields NaN.
-                float angle = Mathf.Asin((m_v3From.y - height2) / m_fStrength);
+                // the strength starts the arc at its apex.
+                float angle = Mathf.Asin(Mathf.Clamp((m_v3From.y - height2) / m_fStrength, -1f, 1f));
                 m_floatTime = m_hitTime * angle / Mathf.PI;
                 // The start drops to ground level, and floatTime makes the arc begin partway up
                 // instead.
