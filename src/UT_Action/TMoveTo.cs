@@ -34,9 +34,8 @@ namespace UT_Action
 		{
 			m_moveTime = Mathf.Max(0, m_limitTime - m_endTime);
 			m_v2From = m_Target.position;
-			// The test is on m_limitTime, not m_moveTime, so a limit equal to or below the end
-			// time still divides by a zero move time.
-			if(m_limitTime == 0)
+			// The test is on m_moveTime, so a limit equal to or below the end time gives a zero step.
+			if(m_moveTime <= 0)
 			{
 				m_v2Step = Vector2.zero;
 			}
