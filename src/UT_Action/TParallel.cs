@@ -220,7 +220,7 @@ namespace UT_Action
 		public override TAction Clone()
 		{
 			//克隆新行为，重置新行为
-			TAction action = TParallel.Create(m_isForward, m_actionList.ToArray());
+			TAction action = TParallel.Create(m_isForward, m_actionList.ConvertAll(a => a.Clone()).ToArray());
 			action.Reset(m_runTime, m_isPause);
 			//---克隆事件
 			action.CloneEvent(this);
