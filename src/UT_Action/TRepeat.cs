@@ -150,9 +150,10 @@ namespace UT_Action
 
 		public override TAction Reverse()
 		{
-			// A null from the inner Reverse makes Create return null, and the Reset here then
-			// fails.
+			// A null from the inner Reverse makes Create return null, and the repeat then has
+			// no reverse either.
 			TAction action = TRepeat.Create(m_innerAction.Reverse(), m_totalTimes);
+			if (action == null) return null;
 			action.Reset(m_runTime, m_isPause);
 			//---克隆事件
 			action.CloneEvent(this);
