@@ -35,6 +35,7 @@ namespace UT_Action
 
         public override void OnBegin()
         {
+            m_lastProgress = 0f;
             base.OnBegin();
 
             this.m_v3From = m_Target.gameObject.transform.localScale;
