@@ -71,9 +71,9 @@ namespace UT_Action
 					return action;
 				}
 				// runTime beyond the total wraps to the start; e.g. total 5 and runTime 12 plays
-				// two full rounds and lands at 2. A total of 0 would never wrap.
+				// two full rounds and lands at 2. A total of 0 cannot wrap and stops here.
 				m_actionIndex = 0;
-				runTime -= m_limitTime;
+				if (m_limitTime <= 0) return null;
 				Debugger.LogWarning("完整执行当前串行行为");
 			}
 		}
@@ -279,6 +279,7 @@ namespace UT_Action
 			actionList.Reverse();
 
 			TAction a = TSequence.Create(actionList.ToArray());
+			if (a == null) return null;
 			a.Reset(m_runTime, m_isPause);
 			//---克隆事件
 			a.CloneEvent(this);
@@ -288,8 +289,13 @@ namespace UT_Action
 
 		public override TAction Clone()
 		{
-			// Children are shared with the clone, not copied.
-			TAction action = TSequence.Create(m_actionList.ToArray());
+			// Children are copied for the clone.
+			List<TAction> actionList = new List<TAction>();
+			foreach (var child in m_actionList)
+			{
+				actionList.Add(child.Clone());
+			}
+			TAction action = TSequence.Create(actionList.ToArray());
 			action.Reset(m_runTime, m_isPause);
 			//---克隆事件
 			action.CloneEvent(this);
@@ -306,6 +312,10 @@ namespace UT_Action
 				{
 					// Removing inside the foreach is only safe because the loop breaks right
 					// after.
+					if (m_actionList.IndexOf(child) < m_actionIndex)
+					{
+						m_actionIndex--;
+					}
 					m_actionList.Remove(child);
 					isFound = true;
 					break;
@@ -315,8 +325,7 @@ namespace UT_Action
 			//update limit time
 			if (isFound)
 			{
-				// m_actionIndex is left as is, so removing an earlier child moves the current
-				// position.
+				// m_actionIndex was lowered above when an earlier child was removed.
 				m_limitTime = 0;
 				foreach (var action in m_actionList)
 				{
