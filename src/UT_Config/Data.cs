@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using System;
+using System.Globalization;
 using UnityEngine;
 using CyneTra;
 using UT_Database;
@@ -194,14 +195,14 @@ namespace UT_Config
             AddDecoder<string>((string target) => { return target; });
             AddDecoder<Vector2>((string target) =>
             {
-                List<float> array = GetValueList<float>(target, ',');
+                string[] array = target.Split(',');
                 // Any count other than two values falls back to zero rather than throwing.
-                return array.Count == 2 ? new Vector2(array[0], array[1]) : Vector2.zero;
+                return array.Length == 2 ? new Vector2(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture)) : Vector2.zero;
             });
             AddDecoder<Vector3>((string target) =>
             {
-                List<float> array = GetValueList<float>(target, ',');
-                return array.Count == 3 ? new Vector3(array[0], array[1], array[2]) : Vector3.zero;
+                string[] array = target.Split(',');
+                return array.Length == 3 ? new Vector3(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture)) : Vector3.zero;
             });
             AddDecoder<Color>((string target) =>
                 {
@@ -233,12 +234,12 @@ namespace UT_Config
             AddEncoder<Vector2>((object target) =>
             {
                 Vector2 point = (Vector2)target;
-                return string.Format("{0},{1}", point.x, point.y);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", point.x, point.y);
             });
             AddEncoder<Vector3>((object target) =>
             {
                 Vector3 point = (Vector3)target;
-                return string.Format("{0},{1},{2}", point.x, point.y, point.z);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", point.x, point.y, point.z);
             });
             AddEncoder<Color>((object target) =>
             {
@@ -308,9 +309,9 @@ namespace UT_Config
         /// </summary>
         public static void UnRegister()
         {
-            // Only the name map is cleared; field lists and loaded data stay, and calling Register
-            // again then throws when it re-adds field lists for types already present.
+            // The name map and field lists are cleared; loaded data stays.
             m_resgiterConfigs.Clear();
+            m_configFields.Clear();
         }
 
         /// <summary>
@@ -402,10 +403,12 @@ namespace UT_Config
                     m_dataList.Add(type, buffers);
                 }
                 C loader = new C();
-                // Each Save appends this record to the cache, so saving the same object twice
-                // lists it twice.
+                // Each Save adds this record to the cache once; saving it again keeps a single entry.
                 loader.Save(dataAttribute.name, this, fields);
-                buffers.Add(this);
+                if (!buffers.Contains(this))
+                {
+                    buffers.Add(this);
+                }
             }
         }
 
