@@ -27,7 +27,10 @@ namespace UT_Config
                 while (!www.isDone)
                 {
                 }
-                xml.LoadXml(www.text);
+                if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
+                {
+                    xml.LoadXml(www.text);
+                }
             }
             else if (File.Exists(path))
             {

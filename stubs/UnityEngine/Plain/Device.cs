@@ -36,10 +36,13 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public bool isDone { get { return true; } }
+        /// <summary>Null once the file is read; the reason, with no bytes, when it cannot be.</summary>
+        public string error { get; private set; }
         public WWW(string url)
         {
             string path = url.StartsWith("jar:file://") ? url.Substring(11).Replace("!/", "/") : url.StartsWith("file://") ? url.Substring(7) : url;
-            bytes = File.ReadAllBytes(path);
+            try { bytes = File.ReadAllBytes(path); }
+            catch (IOException e) { bytes = new byte[0]; error = e.Message; }
         }
     }
 }
