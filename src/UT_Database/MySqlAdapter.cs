@@ -176,19 +176,25 @@ namespace UT_Database
                     }
                 }
                 MySqlDataReader reader = command.ExecuteReader();
-                int item_count = reader.FieldCount;
-                while (reader.Read())
+                try
                 {
-                    Dictionary<string, object> found = new Dictionary<string, object>();
-                    for (int index = 0; index < item_count; index++)
+                    int item_count = reader.FieldCount;
+                    while (reader.Read())
                     {
-                        string key = reader.GetName(index);
-                        object val = reader.GetValue(index);
-                        found.Add(key, val);
+                        Dictionary<string, object> found = new Dictionary<string, object>();
+                        for (int index = 0; index < item_count; index++)
+                        {
+                            string key = reader.GetName(index);
+                            object val = reader.GetValue(index);
+                            found.Add(key, val);
+                        }
+                        array.Add(found);
                     }
-                    array.Add(found);
                 }
-                reader.Close();
+                finally
+                {
+                    reader.Close();
+                }
                 reader = null;
                 command = null;
             }
