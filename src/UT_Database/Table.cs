@@ -76,15 +76,15 @@ namespace UT_Database
                     }
                 }
 
-                m_TableItems.Add(table, itemList);
+                m_TableItems[table] = itemList;
             }
         }
 
         // 注销数据库映射表
         public static void UnRegister()
         {
-            // Only the type map is cleared. Cached columns and SQL stay, so registering again
-            // skips the ContainsKey branch and leaves them as they were.
+            // Only the type map is cleared. Cached columns and SQL stay, and registering again
+            // rebuilds the column list for each table name.
             m_ResgiterTable.Clear();
         }
 
