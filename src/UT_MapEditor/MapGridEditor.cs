@@ -76,6 +76,12 @@ namespace UT_MapEditor
             }
             else
             {
+                if (scene != null)
+                {
+                    Scene.Destroy(scene.id);
+                    scene = null;
+                }
+                Helper.DestroyGameObject(ref MapJumpEditor.root);
                 // Islands are rebuilt first so the jump from/to ids below read fresh values.
                 BuildIslet();
                 //随机生成颜色
@@ -368,8 +374,8 @@ namespace UT_MapEditor
         public void BuildIslet()
         {
             byte offset = 1;
-            // Eight neighbours by index offset. These wrap across row ends, so cells on the left
-            // and right edges can join cells on the other side.
+            // Eight neighbours by index offset. Offsets that wrap across row ends are skipped
+            // below.
             int[] dirs = new int[8]{m_editData.width, -m_editData.width, 1, -1,
                 m_editData.width - 1,m_editData.width + 1, -m_editData.width - 1, -m_editData.width + 1 };
             int v,v2;
@@ -394,7 +400,7 @@ namespace UT_MapEditor
                             v2 = v + dirs[j];
                             // v2 > 0 leaves out index 0, so cell 0 is reached only as a seed of
                             // its own.
-                            if (v2 > 0 && v2 < length && m_editData.islets[v2] == 0 && m_editData.blocks[v2] == 0)
+                            if (v2 > 0 && v2 < length && Math.Abs(v2 % m_editData.width - v % m_editData.width) <= 1 && m_editData.islets[v2] == 0 && m_editData.blocks[v2] == 0)
                             {
                                 queue.Enqueue(v2);
                                 m_editData.islets[v2] = offset;
@@ -402,8 +408,10 @@ namespace UT_MapEditor
                             }
                         }
                     }
-                    // offset is a byte, so island 256 wraps back to 0.
+                    // offset is a byte, so after island 255 the ids start again at 1.
                     offset++;
+                    if (offset == 0)
+                        offset = 1;
                 }
             }
         } 
