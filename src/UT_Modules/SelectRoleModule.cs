@@ -192,7 +192,7 @@ namespace UT_Modules
             }
 
     
-            JsonData serverInfo = response.Data["serverInfo"];
+            JsonData serverInfo = response.Data.Keys.Contains("serverInfo") ? response.Data["serverInfo"] : null;
 
        
             if (serverInfo == null || !serverInfo.IsObject)
