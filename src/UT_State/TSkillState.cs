@@ -164,6 +164,7 @@ namespace UT_State
 				{
 					m_buff.Start(dSkill.fireTime, 0f, false);
 					m_delay.Start(dSkill.comboDelay, 0f);
+					StopEffect(ref m_effect, false);
 					PlayEffect(dSkill.effect);
 					if (m_owner.controlled)
 					{
