@@ -8,6 +8,7 @@ namespace UT_UI
 	public class UIHelper
 	{
 		static Dictionary<string, bool> StatePrefs = new Dictionary<string, bool>();
+		static Dictionary<int, string> FloatTexts = new Dictionary<int, string>();
 
 		static bool GetState( string key )
 		{
@@ -136,10 +137,17 @@ namespace UT_UI
 			if (!string.IsNullOrEmpty( label ))
 				GUILayout.Label( label, GUILayout.Width( width ) );
 
-			// The text is rebuilt from value every frame, so input that does not parse becomes 0
-			// at once; typing "-" into the field yields 0.
+			// The text is rebuilt from value every frame unless the last typed text still parses
+			// to value, so input that does not parse becomes 0 at once; typing "-" into the field
+			// yields 0.
+			int id = GUIUtility.GetControlID( FocusType.Passive );
 			string str = value.ToString();
+			string kept;
+			float keptValue;
+			if (FloatTexts.TryGetValue( id, out kept ) && float.TryParse( kept, out keptValue ) && keptValue == value)
+				str = kept;
 			str = GUILayout.TextField( str );
+			FloatTexts[id] = str;
 			try
 			{
 				value = float.Parse( str );

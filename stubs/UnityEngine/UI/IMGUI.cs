@@ -36,7 +36,11 @@ namespace UnityEngine
     {
         public static int hotControl { get; set; }
         public static int keyboardControl { get; set; }
+        /// <summary>Numbers the controls of a pass in the order they ask, so a control keeps its id from pass to pass.</summary>
+        public static int GetControlID(FocusType focus) { return PlayerScreen.ControlID(); }
     }
+
+    public enum FocusType { Keyboard = 1, Passive = 2 }
 
     public static class GUI
     {

@@ -26,7 +26,7 @@ namespace UnityEngine
         static readonly Regex s_tags = new Regex("</?(b|i|size|color|material|quad)\\b[^>]*>");
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         static string s_window, s_label = "";
-        static int s_fields, s_sliders;
+        static int s_fields, s_sliders, s_controls;
 
         static PlayerScreen() { StandInPlayer.WorldReset += Reset; }
         static void Reset()
@@ -41,7 +41,7 @@ namespace UnityEngine
         {
             s_pass = new List<Ctl>();
             s_seen.Clear(); s_offsets.Clear();
-            s_window = null; s_label = ""; s_fields = s_sliders = 0;
+            s_window = null; s_label = ""; s_fields = s_sliders = s_controls = 0;
             GUI.changed = false; GUI.color = GUI.backgroundColor = Color.white;
             Vector3 m = Input.mousePosition;
             var e = new Event { type = EventType.Repaint, mousePosition = new Vector2(m.x, Screen.height - m.y) };
@@ -63,6 +63,7 @@ namespace UnityEngine
             s_clicks.Clear(); s_typed.Clear(); s_slid.Clear();
         }
 
+        internal static int ControlID() { return ++s_controls; }
         static string Plain(string s) { return s_tags.Replace(s ?? "", ""); }
         static string Flat(string s) { return Plain(s).Replace("\r", "").Replace("\n", "\\n"); }
         static string Take() { string l = s_label; s_label = ""; return l; }
