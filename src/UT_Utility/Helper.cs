@@ -125,10 +125,10 @@ namespace UT_Utility
                 result = Resources.Load<T>(strPrefix);
                 if (result != null)
                 {
-                    // Add is reached only when Find returned null. A cached key stored under a
-                    // different T also gives null here, and Add then throws for that duplicate
-                    // key.
-                    m_mpPrefix.Add(strPrefix, result);
+                    // Reached only when Find returned null. A cached key stored under a
+                    // different T also gives null here, and its entry is then replaced with
+                    // the newly loaded asset.
+                    m_mpPrefix[strPrefix] = result;
                 }
             }
             return result;
@@ -360,7 +360,14 @@ namespace UT_Utility
                 string assemblyName = typeName.Substring(0, typeName.LastIndexOf('.'));
                 // Assembly.Load throws rather than returning null when the assembly cannot be
                 // found.
-                Assembly assembily = Assembly.Load(assemblyName);
+                Assembly assembily = null;
+                try
+                {
+                    assembily = Assembly.Load(assemblyName);
+                }
+                catch (Exception)
+                {
+                }
                 if (assembily != null)
                 {
                     type = assembily.GetType(typeName);
@@ -819,7 +826,7 @@ namespace UT_Utility
             int index = filePath.LastIndexOf( '/' );
             string file_name = filePath.Substring( index + 1 );
 
-            index = file_name.LastIndexOf( fileType );
+            index = fileType.Length == 0 ? file_name.Length : file_name.LastIndexOf( fileType );
             file_name = file_name.Substring( 0, index );
             return file_name;
         }
