@@ -165,7 +165,7 @@ namespace UT_Utility
 
                 d[0] = 4.0f;
                 beta[0] = Vector3.Dot(m_itemList[0].tangent, m_itemList[1].tangent) / d[0];
-                lambda[0] = Vector3.Dot(m_itemList[count - 1].tangent, m_itemList[1].tangent);
+                lambda[0] = Vector3.Dot(m_itemList[count - 1].tangent, m_itemList[0].tangent);
                 mu[0] = lambda[0] / d[0];
 
                 for (j = 1; j < count - 2; j++)
@@ -189,7 +189,7 @@ namespace UT_Utility
 
                 // The right side wraps here. Item 0 uses item 1 and the last item as neighbours,
                 // and the last row uses item 0 and item count-2.
-                u[0] = 3 * Vector3.Dot(m_itemList[0].tangent, m_itemList[1].point - m_itemList[count - 1].point);
+                u[0] = 3 * Vector3.Dot(m_itemList[0].tangent, m_itemList[1].point - m_itemList[count - 1].point) / d[0];
 
                 for (j = 1; j < count - 1; j++)
                 {
@@ -397,7 +397,7 @@ namespace UT_Utility
                 // A zero offset also takes this branch. The length from each section's start up to
                 // the current position is added. Once arc is non-negative, it is how far past the
                 // start of section i the target lies.
-                for (; i >= 0; i--)
+                for (i = Mathf.Min(i, count - 1); i >= 0; i--)
                 {
                     arc += Helper.RomBerg(0, i == fromIndex ? (fromU - i) : 1, precision, IntegralByCurve, m_pairList[i]);
 
@@ -409,7 +409,7 @@ namespace UT_Utility
                     offset = arc;
                 }
 
-                toU = Helper.ArctoU(0, 1, arc, IntegralByCurve, precision, arcPrecision, m_pairList[i]) + i;
+                toU = i < 0 ? 0 : Helper.ArctoU(0, 1, arc, IntegralByCurve, precision, arcPrecision, m_pairList[i]) + i;
             }
 
             return toU;
