@@ -41,10 +41,9 @@ namespace UT_Windows
         // 回调函数
         private void PressKey(string hKey, string vKey, Action<float, float> pressKey)
         {
-            // The key names passed in are not used; both joysticks read the same Horizontal and
-            // Vertical axes.
-            float h = Input.GetAxis("Horizontal");
-            float v = Input.GetAxis("Vertical");
+            // Each joystick reads the horizontal and vertical axes named by the keys passed in.
+            float h = Input.GetAxis(hKey);
+            float v = Input.GetAxis(vKey);
 
             pressKey(h, v);
         }

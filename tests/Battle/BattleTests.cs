@@ -32,9 +32,9 @@ namespace Tests.Battle
                     rival.WaitExt("c2c_stop", d => d.GetInt("Playerid") == me, 5);
                     game.Send("pointer sneak down", "frames 10");
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1207);
-                    game.Send("pointer sneak up", "frames 10", "axis Horizontal 1", "frames 20");
+                    game.Send("pointer sneak up", "frames 10", "axis HMove 1", "frames 20");
                     rival.WaitExt("c2c_move", d => d.GetInt("Playerid") == me);
-                    game.Send("axis Horizontal 0", "frames 20", "drag Joystick/JFire 80 0", "frames 30");
+                    game.Send("axis HMove 0", "frames 20", "drag Joystick/JFire 80 0", "frames 30");
                     rival.WaitExt("c2c_skill", d => d.GetInt("Playerid") == me && d.GetInt("Skillid") == 1201);
                     game.Send("frames 100", "screen");
                     game.Expect("ImageTimerBg/Text");
