@@ -235,6 +235,10 @@ namespace UT_Windows
 					{
 						// 设置初始坐标
 						DAsset dasset = UT_Config.Data.Find<DAsset>(asset.body);
+						if (null != mRole)
+						{
+							mRole.Destroy();
+						}
 						mRole = target;
 						mRole.MoveTo(0, 0, 0);
 						mRole.RotateTo(0, 0, 0);
@@ -284,6 +288,10 @@ namespace UT_Windows
         private void LoadRoleCamera()
         {
             enableEnvironmentLight(false);
+            if (null != mRoleBooth)
+            {
+                mRoleBooth.Destroy();
+            }
             mRoleBooth = CyneTra.Agent.Create<Agent>(CyneTra.ManifestType.role, "prefab/common/rolebooth", "Role展台", CyneTra.Agent.scenes.gameObject, true, 1, -1f);
            
             // 设置层级及渲染目标
