@@ -123,9 +123,9 @@ namespace VelleNo
         {
             try
             {
+                m_clientSocket.EndConnect(iar);
                 if (connected)
                 {
-                    m_clientSocket.EndConnect(iar);
                     m_clientSocket.BeginReceive(m_recvBuffer, 0, m_bufferSize, SocketFlags.None, OnRecieve, null);
                     Action onConnect = iar.AsyncState as Action;
                     m_dispatcher.PushEvent(onConnect);
@@ -134,6 +134,12 @@ namespace VelleNo
             catch (Exception ex)
             {
                 UT_Utility.Debugger.LogException("连接服务器异常", ex);
+                if (m_clientSocket != null)
+                {
+                    m_clientSocket.Close();
+                    m_clientSocket = null;
+                }
+                m_dispatcher.PushEvent(m_onDisconnect);
             }
         }
         /// <summary>
@@ -174,6 +180,8 @@ namespace VelleNo
                 catch (SocketException)
                 {
                     m_dispatcher.PushEvent(m_onDisconnect);
+                    m_clientSocket.Close();
+                    m_clientSocket = null;
                 }
                 catch (Exception ex)
                 {

@@ -122,6 +122,16 @@ namespace Tests.Library
                 AppBase.Connect(AppBase.GameLogic, "127.0.0.1", port, () => connected = true, () => disconnected = true);
                 accept.Result.Close();
                 Until(player, () => disconnected);
+
+                // Nobody listening: the failed connect is reported as a disconnect, and a later connect gets through.
+                listener.Stop();
+                disconnected = connected = false;
+                AppBase.Connect(AppBase.GameLogic, "127.0.0.1", port, () => connected = true, () => disconnected = true);
+                Until(player, () => disconnected);
+                listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+                AppBase.Connect(AppBase.GameLogic, "127.0.0.1", port, () => connected = true, () => disconnected = true);
+                Until(player, () => connected);
             }
             finally { player.Quit(); listener.Stop(); }
         }
