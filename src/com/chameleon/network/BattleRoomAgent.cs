@@ -295,9 +295,9 @@ namespace com.chameleon.network
             if (mPendingInitMessageState == PendingInitState.PendingInitPassed)
             {
                 mPendingInitMessageState = PendingInitState.FinishInit;
-                foreach (var act in mMessageActions)
+                while (mMessageActions.Count > 0)
                 {
-                    act();
+                    mMessageActions.Dequeue()();
                 }
                 mMessageActions.Clear();
             }
