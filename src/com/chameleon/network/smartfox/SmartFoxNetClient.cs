@@ -422,6 +422,9 @@ namespace com.chameleon.network.smartfox
         protected void OnSmartFoxUserExitRoom(BaseEvent evt)
         {
             Debugger.Log("SmartFoxNetClient.OnSmartFoxUserExitRoom");
+            var exitUser = evt != null ? evt.Params["user"] as User : null;
+            if (exitUser != null && !exitUser.IsItMe)
+                return;
             this.RoomState = RoomState.None;
         }
         protected void OnSmartFoxProximityListUpdate(BaseEvent evt)
