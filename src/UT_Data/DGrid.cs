@@ -120,7 +120,7 @@ namespace UT_Data
         void BuildIslets()
         {
             // Region labels start at 1 and 0 means blocked or unassigned; the label is a byte, so
-            // after 255 regions it wraps to 0.
+            // after 255 regions the labels start again at 1.
             byte flag = 1;
 
             // 传播方向
@@ -158,7 +158,7 @@ namespace UT_Data
 
                             // The check index > 0 means cell 0 is never reached from a neighbour,
                             // so it only gets a label when the outer loop starts there.
-                            if (index > 0 && index < length && islets[index] == 0 && blocks[index] == 0)
+                            if (index > 0 && index < length && Math.Abs(index % width - value % width) <= 1 && islets[index] == 0 && blocks[index] == 0)
                             {
                                 queue.Enqueue(index);
                                 islets[index] = flag;
@@ -169,6 +169,8 @@ namespace UT_Data
                     // Each flood fill labels one connected open region, so cells with equal labels
                     // can reach each other.
                     ++flag;
+                    if (flag == 0)
+                        flag = 1;
                 }
             }
         }
