@@ -61,7 +61,7 @@ public class AIPlayer : behaviac.Agent
         // Current over maximum of two role properties; both are read as stored, so if they are
         // integers the quotient is truncated, e.g. 30/60 gives 0 rather than 0.5. A zero divisor
         // throws for integers.
-        return this.GetRole().property[5] / this.GetRole().property[7];
+        return this.GetRole().property[PT.Count] / this.GetRole().property[PT.Capacity];
     }
     public void FaceTo(FaceToType faceToType, int range)
     {

@@ -81,9 +81,9 @@ namespace BradeMex
             m_dProfession = UT_Config.Data.Find<UT_Data.DProfession>(m_role.profession);
             m_skillState = m_role.FindState<TSkillState>();
 
-            // The role's property 0 is the base move speed; it is also kept in restoreData for
+            // The role's PT.MoveSpeed is the base move speed; it is also kept in restoreData for
             // DetachRole and AutoAdjust.
-            restoreData.m_MoveSpeed = m_MoveSpeed = m_role[0];
+            restoreData.m_MoveSpeed = m_MoveSpeed = m_role[PT.MoveSpeed];
         }
 
         //退出状态
@@ -141,8 +141,8 @@ namespace BradeMex
         {
             Singleton<Assets.Target.App.Game.Utils.SmartProfiler>.singleton.BeginSample(
                 Assets.Target.App.Game.Utils.SmartProfiler.Category.Update, "MoveController.Update");
-            // When the fire stick is held it owns facing, unless property 5 is below property 6.
-            m_rotateTarget = m_jFire == null || !m_jFire.Touched || (m_role[5] < m_role[6]);
+            // When the fire stick is held it owns facing, unless PT.Count is below PT.Consume.
+            m_rotateTarget = m_jFire == null || !m_jFire.Touched || (m_role[PT.Count] < m_role[PT.Consume]);
 
             // While actions are locked the base update may not refresh, so the refresh and camera
             // are forced while the stick is held.
@@ -261,7 +261,7 @@ namespace BradeMex
                 sbyte flag = RoleEx.GetFactionFactorOnGround(m_role);
                 // The final 2 and the faction flag are passed as they are to
                 // RequestHelper.MoveForward.
-                RequestHelper.MoveForward(m_role, m_role.position, vForward, m_role[0], flag, m_role.forward, 2);
+                RequestHelper.MoveForward(m_role, m_role.position, vForward, m_role[PT.MoveSpeed], flag, m_role.forward, 2);
                 m_skillState.moveForward = vForward;
             }
         }

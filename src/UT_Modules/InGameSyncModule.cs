@@ -197,13 +197,13 @@ namespace UT_Modules
 
 					// Property slots: 0 move speed, 3 life, 4 power, 5 current bullets, 6 cost per
 					// shot, 7 bullet capacity.
-					target[0] = profession.move_speed;
-					target[7] = profession.bullet_capacity;
+					target[PT.MoveSpeed] = profession.move_speed;
+					target[PT.Capacity] = profession.bullet_capacity;
 					// Each role starts with a full magazine.
-					target[5] = profession.bullet_capacity;
-					target[6] = profession.bullet_consume;
-					target[3] = user.getLife();
-					target[4] = user.getPower();
+					target[PT.Count] = profession.bullet_capacity;
+					target[PT.Consume] = profession.bullet_consume;
+					target[PT.Hp] = user.getLife();
+					target[PT.Mp] = user.getPower();
 
 					if (user.IsMine)
 					{
@@ -243,8 +243,8 @@ namespace UT_Modules
 					if (target.isSelf)
 					{
 						// set ui button
-						mdlHUD.SetHp(target, target[3]);
-						mdlHUD.SetMp(target, target[4]);
+						mdlHUD.SetHp(target, target[PT.Hp]);
+						mdlHUD.SetMp(target, target[PT.Mp]);
 					}
 
 					// color the team
@@ -286,14 +286,14 @@ namespace UT_Modules
 			Role target = Role.Find((uint)user.getId());
 			if (target != null)
 			{
-				target[3] = user.getLife();
-				target[4] = user.getPower();
+				target[PT.Hp] = user.getLife();
+				target[PT.Mp] = user.getPower();
                 // Dead roles keep their new values but their bars are not refreshed until they are
                 // born again.
                 if ((!target.IsState<TDeathState>()) && (mdlHUD != null))
                 {
-                    mdlHUD.SetHp(target, target[3]);
-                    mdlHUD.SetMp(target, target[4]);
+                    mdlHUD.SetHp(target, target[PT.Hp]);
+                    mdlHUD.SetMp(target, target[PT.Mp]);
                 }
 			}
 		}
@@ -323,7 +323,7 @@ namespace UT_Modules
 				Vector2 tar = new Vector2(m.getX(), m.getZ());
 				Vector2 forward = new Vector2(m.getFwdmovex(), m.getFwdmovez());
 
-				target[0] = m.getMovespeed();
+				target[PT.MoveSpeed] = m.getMovespeed();
 				target.Forward(m.getFwdfacex(), m.getFwdfacez());
 				target.MoveTo(tar);
 				
@@ -348,7 +348,7 @@ namespace UT_Modules
 			Role target = Role.Find((uint)m.getPlayerid());
 			if (target != null)
 			{
-				target[0] = m.getMovespeed();
+				target[PT.MoveSpeed] = m.getMovespeed();
 				target.MoveTo(m.getX(), m.getZ());
 				target.Forward(m.getFwdfacex(), m.getFwdfacez());
 				target.SwitchState<TIdleState>();
@@ -444,16 +444,16 @@ namespace UT_Modules
 				// nothing
 			}
 
-			// Clamped so bullets never rise above capacity (slot 7).
-			m_role[5] = Mathf.Min(m_role[5] + recover, m_role[7]);
+			// Clamped so bullets never rise above capacity (PT.Capacity).
+			m_role[PT.Count] = Mathf.Min(m_role[PT.Count] + recover, m_role[PT.Capacity]);
 
 			if (isSkillReadyState)
 			{
-				mdlHUD.ShowBag(m_role, true, m_role[5]/m_role[7]);
+				mdlHUD.ShowBag(m_role, true, m_role[PT.Count]/m_role[PT.Capacity]);
 			}
 
-			// Only auto-fire when there are enough bullets for one shot (slot 6).
-			if (m_role[5] >= m_role[6])
+			// Only auto-fire when there are enough bullets for one shot (PT.Consume).
+			if (m_role[PT.Count] >= m_role[PT.Consume])
 			{
 				mdlHUD.ShowPrompt(m_role, false);
 

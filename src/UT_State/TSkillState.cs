@@ -127,9 +127,9 @@ namespace UT_State
 		{
 			m_color = m_owner.GetEffectColor();
 			int num = (int)args[0];
-			// Skill 0, or trying to keep firing with too little ammo (index 5 below index 6), ends
+			// Skill 0, or trying to keep firing with too little ammo (PT.Count below PT.Consume), ends
 			// the skill and returns to move or idle.
-			if (num == 0 || (m_owner.controlled && m_owner.fireTouched && m_owner[5] < m_owner[6]))
+			if (num == 0 || (m_owner.controlled && m_owner.fireTouched && m_owner[PT.Count] < m_owner[PT.Consume]))
 			{
 				if (m_owner.isSelf && m_owner.moveTouched)
 				{
@@ -143,7 +143,7 @@ namespace UT_State
 				if (m_owner.isSelf)
 				{
 					// Too little ammo brings up the prompt; otherwise the bag display is closed.
-					if (m_owner[5] < m_owner[6])
+					if (m_owner[PT.Count] < m_owner[PT.Consume])
 					{
 						m_mdlHUD.ShowPrompt(m_owner, true);
 					}
@@ -255,7 +255,7 @@ namespace UT_State
 				}
 				if (isSneak && m_owner.isSelf)
 				{
-					m_mdlHUD.ShowBag(m_owner, true, m_owner[5] / m_owner[7]);
+					m_mdlHUD.ShowBag(m_owner, true, m_owner[PT.Count] / m_owner[PT.Capacity]);
 				}
 			}
 			else
@@ -278,17 +278,17 @@ namespace UT_State
 		private void OnSynchronous(int id, float escapeTime)
 		{
 			sbyte factionFactorOnGround = m_owner.GetFactionFactorOnGround();
-			RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[0], factionFactorOnGround, m_owner.forward, 1);
+			RequestHelper.MoveForward(m_owner, m_owner.position, m_fwdMove, m_owner[PT.MoveSpeed], factionFactorOnGround, m_owner.forward, 1);
 		}
 
 		internal override void OnUpdate(float deltaTime)
 		{
 			base.OnUpdate(deltaTime);
-			// Remote roles that move while firing are stepped locally by speed (index 0) times
+			// Remote roles that move while firing are stepped locally by speed (PT.MoveSpeed) times
 			// deltaTime.
 			if (!m_owner.controlled && m_owner.isMoveFire && m_fwdMove.sqrMagnitude > 0.0001f)
 			{
-				float offset = m_owner[0] * deltaTime;
+				float offset = m_owner[PT.MoveSpeed] * deltaTime;
 				m_owner.MoveStep(m_fwdMove, offset);
 			}
 			if (m_dSkill == null)
@@ -362,12 +362,12 @@ namespace UT_State
 
 		private void ConsumeBullet()
 		{
-			// Each fire costs ammo index 6 from index 5, clamped at 0; the buff fires for free.
+			// Each fire costs PT.Consume from PT.Count, clamped at 0; the buff fires for free.
 			if (m_owner.controlled && !isBuff)
 			{
 				m_owner.PlayAudio(m_dSkill.audio);
-				float value = m_owner[5] - m_owner[6];
-				m_owner[5] = Mathf.Max(value, 0f);
+				float value = m_owner[PT.Count] - m_owner[PT.Consume];
+				m_owner[PT.Count] = Mathf.Max(value, 0f);
 			}
 		}
 

@@ -110,7 +110,7 @@ public class MapEditor : AppBase
             // the editing state.
             Role.CreateAsync<Role>(1987, 2, 4, 5, 6, 0, (target, args) =>
             {
-                target[0] = 5;
+                target[PT.MoveSpeed] = 5;
                 // 先播放待机动作,移动状态才有正在播放的动作
                 target.Play(PlayID.Idle, true);
                 var movectrl = BradeMex.MoveController.Create(m_jFire, false, 100, 20, -35, 130, 120, 200, 7.8f, 1f, 9f, 1.29f);

@@ -156,7 +156,7 @@ namespace Assets.Target.Common.Controllers
         public bool IsRoleAmmoFull(Role role)
         {
             // Compares role properties 5 and 7 and returns true only when 5 is strictly greater.
-            return role.property[5] > role.property[7];
+            return role.property[PT.Count] > role.property[PT.Capacity];
         }
 
         public bool FireSkillOnces(Role role, int skillID)

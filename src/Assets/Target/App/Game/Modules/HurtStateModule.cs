@@ -54,7 +54,7 @@ namespace Assets.Target.App.Game.Modules
                     // Partly transparent so the scene stays visible under the overlay.
                     c.a = 0.55f;
                     // Index 3 holds life, set from user.getLife() when the role is created.
-                    float selfHP = Role.self[3];
+                    float selfHP = Role.self[PT.Hp];
                     // Below 30 shows the strongest level, 30 to 79 level 2, 80 to 98 level 1, and
                     // 99 or more hides the overlay.
                     if (selfHP < 30)
