@@ -16,7 +16,7 @@ namespace UT_State
 		internal override void OnEnter(params object[] args)
 		{
 			// The hurt motion, 11, starts after a 0.1 second delay.
-			m_owner.PostAction(UT_Action.TDelay.Create(0.1f).SetBegin((TAction action, bool isPlay, object[] vargs) => action.Target.Play(11, isPlay)));
+			m_owner.PostAction(UT_Action.TDelay.Create(0.1f).SetBegin((TAction action, bool isPlay, object[] vargs) => action.Target.Play(MotionKey.hurt, isPlay)));
 			Effect effect = Effect.Create(2010, m_owner);
 			if (effect != null)
 			{

@@ -105,31 +105,31 @@ namespace UT_State
 			// to 10 and their buffed forms 14 to 18.
 			if (m_owner.profession == 1)
 			{
-				Transform bulletBone2 = (m_bulletBone = m_owner.GetGameObject("Dummy005").transform);
-				m_owner.AddEvent(6, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(7, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(8, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(9, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(10, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(14, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2).AddEvent(15, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2)
-					.AddEvent(16, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2)
-					.AddEvent(17, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2)
-					.AddEvent(18, 1, true, (float progress) => true, OnManFirePaintEvent, bulletBone2);
+				m_bulletBone = m_owner.GetGameObject("Dummy005").transform;
+				m_owner.AddEvent(MotionKey.stand_and_fire, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.move_and_fire_forward, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.move_and_fire_back, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.move_and_fire_left, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.move_and_fire_right, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.trick, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone).AddEvent(MotionKey.trick_forwad, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone)
+					.AddEvent(MotionKey.trick_back, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone)
+					.AddEvent(MotionKey.trick_left, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone)
+					.AddEvent(MotionKey.trick_right, 1, true, (float progress) => true, OnManFirePaintEvent, m_bulletBone);
 			}
 			else if (m_owner.profession == 2)
 			{
 				Transform bulletBone = m_owner.GetGameObject("Dummy003").transform;
 				// Profession 2 sprays from Dummy003; motion 6 only fires in two progress windows,
 				// and motion 14 casts the area trick near the end of the clip.
-				m_owner.AddEvent(6, 1, false, (float progress) => (progress > 0.292f && progress < 0.375f) || (progress > 0.542f && progress < 0.625f), OnWomanFirePaintEvent, bulletBone).AddEvent(7, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone).AddEvent(8, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
-					.AddEvent(9, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
-					.AddEvent(10, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
-					.AddEvent(14, 1, true, (float progress) => progress > 0.8f && progress < 1f, OnWomanTrickPaintEvent);
+				m_owner.AddEvent(MotionKey.stand_and_fire, 1, false, (float progress) => (progress > 0.292f && progress < 0.375f) || (progress > 0.542f && progress < 0.625f), OnWomanFirePaintEvent, bulletBone).AddEvent(MotionKey.move_and_fire_forward, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone).AddEvent(MotionKey.move_and_fire_back, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
+					.AddEvent(MotionKey.move_and_fire_left, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
+					.AddEvent(MotionKey.move_and_fire_right, 1, false, (float progress) => true, OnWomanFirePaintEvent, bulletBone)
+					.AddEvent(MotionKey.trick, 1, true, (float progress) => progress > 0.8f && progress < 1f, OnWomanTrickPaintEvent);
 			}
 		}
 
 		internal override bool OnSwitch(params object[] args)
 		{
 			m_color = m_owner.GetEffectColor();
-			int num = (int)args[0];
+			int skillId = (int)args[0];
 			// Skill 0, or trying to keep firing with too little ammo (PT.Count below PT.Consume), ends
 			// the skill and returns to move or idle.
-			if (num == 0 || (m_owner.controlled && m_owner.fireTouched && m_owner[PT.Count] < m_owner[PT.Consume]))
+			if (skillId == 0 || (m_owner.controlled && m_owner.fireTouched && m_owner[PT.Count] < m_owner[PT.Consume]))
 			{
 				if (m_owner.isSelf && m_owner.moveTouched)
 				{
@@ -154,8 +154,8 @@ namespace UT_State
 				}
 				return false;
 			}
-			object[] array = (object[])args[1];
-			DSkill dSkill = UT_Config.Data.Find<DSkill>(num);
+			object[] skillArgs = (object[])args[1];
+			DSkill dSkill = UT_Config.Data.Find<DSkill>(skillId);
 			// Type 3 skills only start the buff and never enter this state; a second cast while
 			// the buff runs is ignored.
 			if (dSkill.type == 3)
@@ -168,7 +168,7 @@ namespace UT_State
 					PlayEffect(dSkill.effect);
 					if (m_owner.controlled)
 					{
-						RequestHelper.SkillFire(m_owner, num, array);
+						RequestHelper.SkillFire(m_owner, skillId, skillArgs);
 					}
 				}
 				return false;
@@ -186,14 +186,14 @@ namespace UT_State
 		{
 			// The previous skill id is read before m_dSkill is replaced, so the sustained branch
 			// can tell a change of skill from a repeat.
-			int num = currentSkill;
-			int num2 = (int)args[0];
-			if (num2 == m_dProfession.trick && m_owner.isSelf)
+			int lastSkill = currentSkill;
+			int skillId = (int)args[0];
+			if (skillId == m_dProfession.trick && m_owner.isSelf)
 			{
 				m_mdlHUD.SetMp(m_owner, 0f);
 			}
-			object[] array = (object[])args[1];
-			m_dSkill = UT_Config.Data.Find<DSkill>(num2);
+			object[] skillArgs = (object[])args[1];
+			m_dSkill = UT_Config.Data.Find<DSkill>(skillId);
 			if (m_dSkill == null)
 			{
 				return;
@@ -214,25 +214,25 @@ namespace UT_State
 			// also listen on.
 			if (isBuff)
 			{
-				if (motion == 6)
+				if (motion == MotionKey.stand_and_fire)
 				{
-					motion = 14;
+					motion = MotionKey.trick;
 				}
-				else if (motion == 7)
+				else if (motion == MotionKey.move_and_fire_forward)
 				{
-					motion = 15;
+					motion = MotionKey.trick_forwad;
 				}
-				else if (motion == 8)
+				else if (motion == MotionKey.move_and_fire_back)
 				{
-					motion = 16;
+					motion = MotionKey.trick_back;
 				}
-				else if (motion == 9)
+				else if (motion == MotionKey.move_and_fire_left)
 				{
-					motion = 17;
+					motion = MotionKey.trick_left;
 				}
-				else if (motion == 10)
+				else if (motion == MotionKey.move_and_fire_right)
 				{
-					motion = 18;
+					motion = MotionKey.trick_right;
 				}
 				m_delay.Reset(0f, false);
 			}
@@ -241,7 +241,7 @@ namespace UT_State
 			{
 				// Staying in this state plays the motion at once; coming from another state the
 				// motion waits for the skill's fireTime.
-				if (m_owner.IsState<TSkillState>() && num != m_dSkill.id)
+				if (m_owner.IsState<TSkillState>() && lastSkill != m_dSkill.id)
 				{
 					m_owner.Play(motion, true);
 				}
@@ -271,7 +271,7 @@ namespace UT_State
 				// Hit list and bullet count are cleared before the fire request so each cast can
 				// hurt each role once.
 				ClearData();
-				RequestHelper.SkillFire(m_owner, num2, array);
+				RequestHelper.SkillFire(m_owner, skillId, skillArgs);
 			}
 		}
 
@@ -329,8 +329,8 @@ namespace UT_State
 		internal override void OnExit(TState next)
 		{
 			// Interruptible skills force their effect off and clear queued actions on exit.
-			bool flag = m_dSkill != null && m_dSkill.interrupt == 1;
-			StopEffect(ref m_effect, flag);
+			bool isInterrupt = m_dSkill != null && m_dSkill.interrupt == 1;
+			StopEffect(ref m_effect, isInterrupt);
 			// Switching between skills keeps the skill data, timer and move direction.
 			if (!(next is TSkillState))
 			{
@@ -353,7 +353,7 @@ namespace UT_State
 				}
 				m_fwdMove = Vector2.zero;
 			}
-			if (flag)
+			if (isInterrupt)
 			{
 				m_owner.ClearAction();
 			}
@@ -395,9 +395,9 @@ namespace UT_State
 		{
 			if (target != null && caster != null)
 			{
-				Vector2 vector = caster.forward;
-				Vector2 vector2 = target.position - caster.position;
-				return Vector2.Angle(vector, vector2) < 0.5f * theta && vector2.magnitude < radius;
+				Vector2 forward = caster.forward;
+				Vector2 offset = target.position - caster.position;
+				return Vector2.Angle(forward, offset) < 0.5f * theta && offset.magnitude < radius;
 			}
 			return false;
 		}
@@ -424,17 +424,17 @@ namespace UT_State
 			{
 				// Landing delay is sqrt(height / 4.9), the fall time under 9.8 gravity; height 4.9
 				// gives 1 second.
-				float num = Mathf.Pow(target.height / 4.9f, 0.5f);
-				Vector2 position3 = target.position;
-				owner.RunAction(UT_Action.TDelay.Create(num).SetEnd(delegate(TAction action, bool isPaly, object[] vargs)
+				float fallTime = Mathf.Pow(target.height / 4.9f, 0.5f);
+				Vector2 impact = target.position;
+				owner.RunAction(UT_Action.TDelay.Create(fallTime).SetEnd(delegate(TAction action, bool isPaly, object[] vargs)
 				{
 					if (isPaly)
 					{
 						// The impact point is captured at hit time, so the splash lands where the
 						// target was.
-						m_paintCount = m_mdlPaint.Paint(position3, owner.GetFaction(), m_dProfession.brushLevel);
-						List<Role> list = Agent.FindTargets<Role>(position3, m_brushRadius);
-						int count = list.Count;
+						m_paintCount = m_mdlPaint.Paint(impact, owner.GetFaction(), m_dProfession.brushLevel);
+						List<Role> targets = Agent.FindTargets<Role>(impact, m_brushRadius);
+						int count = targets.Count;
 						if (count == 0)
 						{
 							if (m_owner.controlled && !isBuff)
@@ -446,7 +446,7 @@ namespace UT_State
 						{
 							for (int i = 0; i < count; i++)
 							{
-								OnHurt(list[i], skill, m_paintCount);
+								OnHurt(targets[i], skill, m_paintCount);
 							}
 						}
 					}
@@ -473,21 +473,21 @@ namespace UT_State
 			Transform transform = args[0] as Transform;
 			if (transform != null)
 			{
-				Vector2 vector = new Vector2(transform.position.x, transform.position.z);
+				Vector2 origin = new Vector2(transform.position.x, transform.position.z);
 				Vector2 normalized = new Vector2(transform.forward.x, transform.forward.z).normalized;
 				m_paintCount = m_mdlPaint.Paint(role.position, role.GetFaction(), m_dProfession.brushLevel);
 				// The spray paints one unit at a time along the bone's forward up to distance
 				// units and stops at the first blocked cell.
 				for (int i = 0; i < m_dSkill.distance; i++)
 				{
-					Vector2 vector2 = vector + normalized * i;
-					if (Map.current.IsBlock(vector2.x, vector2.y))
+					Vector2 point = origin + normalized * i;
+					if (Map.current.IsBlock(point.x, point.y))
 					{
 						break;
 					}
-					m_paintCount = m_mdlPaint.Paint(vector2, role.GetFaction(), m_dProfession.brushLevel);
-					List<Role> list = Agent.FindTargets<Role>(vector2, m_brushRadius);
-					int count = list.Count;
+					m_paintCount = m_mdlPaint.Paint(point, role.GetFaction(), m_dProfession.brushLevel);
+					List<Role> targets = Agent.FindTargets<Role>(point, m_brushRadius);
+					int count = targets.Count;
 					if (count == 0)
 					{
 						if (m_owner.controlled)
@@ -499,7 +499,7 @@ namespace UT_State
 					{
 						for (int j = 0; j < count; j++)
 						{
-							OnHurt(list[j], m_dSkill.id, m_paintCount);
+							OnHurt(targets[j], m_dSkill.id, m_paintCount);
 						}
 					}
 				}
@@ -512,8 +512,8 @@ namespace UT_State
 			{
 				ConsumeBullet();
 				m_paintCount = m_mdlPaint.PaintCircle(agent.position, m_dSkill.distance, m_dProfession.brushLevel, m_owner.GetFaction());
-				List<Role> list = Agent.FindTargets<Role>(agent.position, m_dSkill.distance);
-				int count = list.Count;
+				List<Role> targets = Agent.FindTargets<Role>(agent.position, m_dSkill.distance);
+				int count = targets.Count;
 				if (count == 0)
 				{
 					if (m_owner.controlled)
@@ -525,7 +525,7 @@ namespace UT_State
 				{
 					for (int i = 0; i < count; i++)
 					{
-						OnHurt(list[i], m_dSkill.id, m_paintCount);
+						OnHurt(targets[i], m_dSkill.id, m_paintCount);
 					}
 				}
 			}
