@@ -71,21 +71,21 @@ public class AIPlayer : behaviac.Agent
                 {
                     // The sorter ranks by squared distance, so the first entry is the nearest
                     // match; an empty list leaves the facing unchanged.
-                    List<Role> list = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), 0, range, this.GetTargetMatcher(this.GetRole(), TargetType.EnemyNearBy), this.GetTargetSorter(this.GetRole(), TargetType.EnemyNearBy));
-                    if (list.Count > 0)
+                    List<Role> enemies = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), 0, range, this.GetTargetMatcher(this.GetRole(), TargetType.EnemyNearBy), this.GetTargetSorter(this.GetRole(), TargetType.EnemyNearBy));
+                    if (enemies.Count > 0)
                     {
-                        Vector2 forward = list[0].position - this.GetRole().position;
+                        Vector2 forward = enemies[0].position - this.GetRole().position;
                         this.GetRole().Forward(forward.normalized);
                     }
                     break;
                 }
             case FaceToType.AllyNearby:
                 {
-                    List<Role> list2 = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), 0, range, this.GetTargetMatcher(this.GetRole(), TargetType.AllyNearBy), this.GetTargetSorter(this.GetRole(), TargetType.AllyNearBy));
-                    if (list2.Count > 0)
+                    List<Role> allies = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), 0, range, this.GetTargetMatcher(this.GetRole(), TargetType.AllyNearBy), this.GetTargetSorter(this.GetRole(), TargetType.AllyNearBy));
+                    if (allies.Count > 0)
                     {
-                        Vector2 forward2 = list2[0].position - this.GetRole().position;
-                        this.GetRole().Forward(forward2.normalized);
+                        Vector2 forward = allies[0].position - this.GetRole().position;
+                        this.GetRole().Forward(forward.normalized);
                     }
                     break;
                 }
@@ -102,12 +102,12 @@ public class AIPlayer : behaviac.Agent
     }
     public bool IsCurMapTileBlocked()
     {
-        bool flag = Singleton<RoleController>.singleton.IsRoleMapTileBlockOnGround(this.GetRole());
+        bool isBlocked = Singleton<RoleController>.singleton.IsRoleMapTileBlockOnGround(this.GetRole());
         this.Log("IsCurMapTileBlocked = {0}", new object[]
         {
-            flag
+            isBlocked
         });
-        return flag;
+        return isBlocked;
     }
     public bool IsCurPaintTileMySide()
     {
@@ -118,18 +118,18 @@ public class AIPlayer : behaviac.Agent
         });
         // A positive faction factor means the tile underfoot is painted in the role's own colour;
         // zero or negative counts as not mine.
-        return (int)factionFactorOnGround > 0;
+        return factionFactorOnGround > 0;
     }
     public bool IsDead()
     {
         // A role in its birth state counts as dead too, so trees treat a respawning role as out of
         // action.
-        bool flag = this.GetRole().IsState<TDeathState>() || this.GetRole().IsState<TBornState>();
+        bool isDead = this.GetRole().IsState<TDeathState>() || this.GetRole().IsState<TBornState>();
         this.Log("IsDead = {0}", new object[]
         {
-            flag
+            isDead
         });
-        return flag;
+        return isDead;
     }
     public bool IsEnemyAround(int distance)
     {
@@ -147,12 +147,12 @@ public class AIPlayer : behaviac.Agent
     }
     public bool IsMoving()
     {
-        bool flag = this.GetRole().IsState<TMoveState>();
+        bool isMoving = this.GetRole().IsState<TMoveState>();
         this.Log("IsMoving = {0}", new object[]
         {
-            flag
+            isMoving
         });
-        return flag;
+        return isMoving;
     }
     public bool IsStandOnMyFaction()
     {
@@ -161,12 +161,12 @@ public class AIPlayer : behaviac.Agent
     }
     public bool IsStoped()
     {
-        bool flag = !this.IsMoving();
+        bool isStopped = !this.IsMoving();
         this.Log("IsStoped = {0}", new object[]
         {
-            flag
+            isStopped
         });
-        return flag;
+        return isStopped;
     }
     public EBTStatus LocateToFactionTileWithAction(int rangeMin, int rangeMax, PlayerAction action, TargetFaction targetfaction)
     {
@@ -219,18 +219,18 @@ public class AIPlayer : behaviac.Agent
             {
                 this.GetRole().FireSkill(skillAction, new object[0]);
             }
-            List<Role> list = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), rangeMin, rangeMax, this.GetTargetMatcher(this.GetRole(), targetType), this.GetTargetSorter(this.GetRole(), targetType));
+            List<Role> targets = Singleton<RoleController>.singleton.FindRolesInRange(this.GetRole(), rangeMin, rangeMax, this.GetTargetMatcher(this.GetRole(), targetType), this.GetTargetSorter(this.GetRole(), targetType));
             this.Log("[{0},{1}] action={2}, filter={3} = {4}", new object[]
             {
                 rangeMin,
                 rangeMax,
                 action.ToString(),
                 targetType.ToString(),
-                list.Count
+                targets.Count
             });
-            if (list.Count > 0)
+            if (targets.Count > 0)
             {
-                Singleton<RoleController>.singleton.NavigateRoleToWithAction(this.GetRole(), list[0].position, this.GetSkillAction(action));
+                Singleton<RoleController>.singleton.NavigateRoleToWithAction(this.GetRole(), targets[0].position, this.GetSkillAction(action));
                 return true;
             }
             return false;
@@ -271,8 +271,8 @@ public class AIPlayer : behaviac.Agent
 
     public bool Load()
     {
-        bool flag = this.btload(this.mBehaviorTreeName);
-        if (flag)
+        bool isLoaded = this.btload(this.mBehaviorTreeName);
+        if (isLoaded)
         {
             this.btsetcurrent(this.mBehaviorTreeName);
 
@@ -283,9 +283,9 @@ public class AIPlayer : behaviac.Agent
 
         this.Log("Loaded = {0}", new object[]
         {
-            flag
+            isLoaded
         });
-        return flag;
+        return isLoaded;
     }
 
     public int GetSkillAction(PlayerAction action)
@@ -369,8 +369,8 @@ public class AIPlayer : behaviac.Agent
         // not used, so every type sorts nearest first.
         RoleController.RoleSorter result = delegate (Role value)
         {
-            Vector2 vector = role.position - value.position;
-            return vector.sqrMagnitude;
+            Vector2 offset = role.position - value.position;
+            return offset.sqrMagnitude;
         };
         return result;
     }
