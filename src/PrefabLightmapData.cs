@@ -39,14 +39,14 @@ public class PrefabLightmapData : MonoBehaviour
 		}
 		// Only color maps are stored, so the non-directional mode is used.
 		LightmapSettings.lightmapsMode = LightmapsMode.NonDirectional;
-		LightmapData[] array = new LightmapData[this.m_lightmapColorArray.Length];
+		LightmapData[] lightmaps = new LightmapData[this.m_lightmapColorArray.Length];
 		for (int i = 0; i < this.m_lightmapColorArray.Length; i++)
 		{
-			array[i] = new LightmapData();
-			array[i].lightmapColor = this.m_lightmapColorArray[i];
+			lightmaps[i] = new LightmapData();
+			lightmaps[i].lightmapColor = this.m_lightmapColorArray[i];
 		}
 		// This replaces the scene-wide lightmap list, so the stored indices refer to this array.
-		LightmapSettings.lightmaps = array;
+		LightmapSettings.lightmaps = lightmaps;
 		// Returning here leaves the lightmaps replaced but the flag false, so a later call runs
 		// again.
 		if (m_rendererInfoArray == null || m_rendererInfoArray.Length == 0)
@@ -56,11 +56,11 @@ public class PrefabLightmapData : MonoBehaviour
 		}
 		// Inactive renderers are included and paired by position with m_rendererInfoArray, which
 		// needs at least one entry per renderer.
-		Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>(true);
-		for (int j = 0; j < componentsInChildren.Length; j++)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+		for (int j = 0; j < renderers.Length; j++)
 		{
-			componentsInChildren[j].lightmapIndex = this.m_rendererInfoArray[j].lightmapIndex;
-			componentsInChildren[j].lightmapScaleOffset = this.m_rendererInfoArray[j].lightmapOffsetScale;
+			renderers[j].lightmapIndex = this.m_rendererInfoArray[j].lightmapIndex;
+			renderers[j].lightmapScaleOffset = this.m_rendererInfoArray[j].lightmapOffsetScale;
 		}
 		// Batching runs last, once each renderer carries its lightmap index and scale-offset.
 		StaticBatchingUtility.Combine(gameObject);

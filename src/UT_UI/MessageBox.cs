@@ -69,18 +69,18 @@ namespace UT_UI
 
 		protected override void OnRender(int nID)
 		{
-			Rect rect = new Rect(10f, 5f, m_rcWindow.width - 20f, m_rcWindow.height - 30f);
-			Rect rect2 = new Rect(10f, m_rcWindow.height - 55f, m_rcWindow.width - 40f, 30f);
-			GUILayout.BeginArea(rect);
+			Rect contentRect = new Rect(10f, 5f, m_rcWindow.width - 20f, m_rcWindow.height - 30f);
+			Rect buttonRect = new Rect(10f, m_rcWindow.height - 55f, m_rcWindow.width - 40f, 30f);
+			GUILayout.BeginArea(contentRect);
 			GUILayout.Label(m_content);
 			GUILayout.EndArea();
-			GUILayout.BeginArea(rect2);
+			GUILayout.BeginArea(buttonRect);
 			GUILayout.BeginHorizontal();
 			if (m_isConfrim)
 			{
 				// Side spacing of half width minus 80 centres the two buttons.
-				float num = m_rcWindow.width * 0.5f - 80f;
-				GUILayout.Space(num);
+				float sideSpace = m_rcWindow.width * 0.5f - 80f;
+				GUILayout.Space(sideSpace);
 				if (GUILayout.Button("<color=#22ff22>确定</color>"))
 				{
 					// The window hides before the callback runs, so a callback can open another
@@ -96,17 +96,17 @@ namespace UT_UI
 					Hide();
 					m_onCancel.Invoke();
 				}
-				GUILayout.Space(num);
+				GUILayout.Space(sideSpace);
 			}
 			else
 			{
-				float num2 = m_rcWindow.width * 0.5f - 45f;
-				GUILayout.Space(num2);
+				float sideSpace = m_rcWindow.width * 0.5f - 45f;
+				GUILayout.Space(sideSpace);
 				if (GUILayout.Button("<color=#22ff22>确认</color>"))
 				{
 					Hide();
 				}
-				GUILayout.Space(num2);
+				GUILayout.Space(sideSpace);
 			}
 			GUILayout.EndHorizontal();
 			GUILayout.EndArea();
