@@ -192,7 +192,7 @@ namespace Assets.Target.App.Game.Modules
             JsonData val = response.Data["uid"];
             if (val != null && val.IsString)
             {
-                Singleton<HttpClient>.singleton.Session.UserId = ((object)val).ToString();
+                Singleton<HttpClient>.singleton.Session.UserId = val.ToString();
                 Singleton<HelpShiftHelper>.singleton.SetNameAndEmail(Singleton<HttpClient>.singleton.Session.UserId, string.Empty);
             }
             // Login counts as done once "uid" is present, even if its value is not a string.
@@ -203,7 +203,7 @@ namespace Assets.Target.App.Game.Modules
             if (val_points != null && val_points.IsString)
             {
                 int points = 0;
-                int.TryParse(((object)val_points).ToString(), out points);
+                int.TryParse(val_points.ToString(), out points);
                 Singleton<HttpClient>.singleton.Session.Points = points;
             }
 
