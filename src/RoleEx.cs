@@ -256,7 +256,7 @@ public static class RoleEx
         var paintManager = Module.FindModule<PaintManagerModule>();
         // The enum goes through sbyte to byte, so a negative faction value wraps, for example -1
         // becomes 255.
-        return paintManager.GetEffectColor((byte)(sbyte)GetFaction(role, otherSide));
+        return paintManager.GetEffectColor((byte)GetFaction(role, otherSide));
     }
     /// <summary>
     /// Anything that is not Red counts as having Blue for an enemy, Blue included.
