@@ -299,7 +299,6 @@ namespace com.chameleon.network
                 {
                     mMessageActions.Dequeue()();
                 }
-                mMessageActions.Clear();
             }
             SmartProfiler.singleton.EndSample(SmartProfiler.Category.Network, "update");
         }
