@@ -125,11 +125,12 @@ namespace GameServerStub
                     int length = 0;
                     for (string h; !string.IsNullOrEmpty(h = reader.ReadLine()); )
                         if (h.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(h.Substring(15).Trim());
-                    reader.ReadBlock(new char[length], 0, length);
+                    char[] form = new char[length];
+                    reader.ReadBlock(form, 0, length);
                     int q = line[1].IndexOf('?');
                     string path = q < 0 ? line[1] : line[1].Substring(0, q);
                     string status = "200 OK", text = "";
-                    if (path == "/www/json.php") text = Command(q < 0 ? "" : line[1].Substring(q + 1)).ToJsonString();
+                    if (path == "/www/json.php") text = Command((q < 0 ? "" : line[1].Substring(q + 1)) + "&" + new string(form)).ToJsonString();
                     else if (!path.StartsWith("/game_cdn/")) status = "404 Not Found";
                     byte[] body = Encoding.UTF8.GetBytes(text);
                     byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json; charset=utf-8\r\nContent-Length: "

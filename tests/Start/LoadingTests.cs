@@ -1,5 +1,8 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Assets.Target.App.Game.Network.Http;
 using Xunit;
 
 namespace Tests.Start
@@ -24,6 +27,34 @@ namespace Tests.Start
                 Assert.DoesNotContain("Unable to open archive file", game.Output);
                 game.Quit();
             }
+        }
+
+        [Fact]
+        public void TheLoginSendsTheDeviceTokenInThePostBodyAndNotInTheUrl()
+        {
+            Support.InProcess.World();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            HttpClient client = HttpClient.singleton;
+            client.Endpoint = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/www/json.php";
+            client.Session.UserToken = "device-7";
+            var cmd = new HttpCommand { Name = "ul", OnResponse = r => { } };
+            cmd.Params["deviceId"] = client.Session.UserToken;
+            client.SendCommand(cmd);
+            client.ProcessCommands();
+            using (TcpClient peer = listener.AcceptTcpClient())
+            {
+                var reader = new StreamReader(peer.GetStream());
+                string requestLine = reader.ReadLine();
+                int length = 0;
+                for (string h; !string.IsNullOrEmpty(h = reader.ReadLine()); )
+                    if (h.StartsWith("Content-Length:")) length = int.Parse(h.Substring(15));
+                char[] body = new char[length];
+                reader.ReadBlock(body, 0, length);
+                Assert.DoesNotContain("device-7", requestLine);
+                Assert.Contains("_su=device-7", new string(body));
+            }
+            listener.Stop();
         }
 
         [Fact]

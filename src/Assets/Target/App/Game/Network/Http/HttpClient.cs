@@ -145,14 +145,18 @@ namespace Assets.Target.App.Game.Network.Http
 
             HttpWebRequest request = null;
 
-            // The data goes in the query string even though the method is POST, so no request body
-            // is written.
-            string requestUrl = Endpoint + "?" + postDataString;
-            request = (HttpWebRequest)HttpWebRequest.Create(requestUrl);
+            // The data goes in the request body, so the token stays out of the URL.
+            request = (HttpWebRequest)HttpWebRequest.Create(Endpoint);
             request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded";
             // Timeout is held in seconds; HttpWebRequest expects milliseconds, so 15 becomes
             // 15000.
             request.Timeout = command.Timeout.Value * 1000;
+            byte[] body = Encoding.UTF8.GetBytes(postDataString);
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(body, 0, body.Length);
+            }
 
             return request;
         }
