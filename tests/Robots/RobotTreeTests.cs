@@ -209,6 +209,10 @@ namespace Tests.Robots
             Assert.True(role.forward.y > 0.5f, "turned to " + role.forward);
             Assert.True(role.IsState<TIdleState>());
             Assert.False(RobotBattle.Roles.IsRoleNavigating(role));
+
+            // The free tile around it nearest its forward is the one ahead and to the right.
+            battle.Place(role, 17.5f, 15.5f, new Vector2(1, 1).normalized);
+            Assert.Equal(new Vector2(1, 1), RobotBattle.Roles.GetNoneBlockPosAround(role, 0, 1));
         }
 
         [Fact]

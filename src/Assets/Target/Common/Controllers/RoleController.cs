@@ -169,7 +169,7 @@ namespace Assets.Target.Common.Controllers
             List<Vector2> result = new List<Vector2>();
             foreach(Vector2 delta in TileHelper.CreateTileAroundOffsetEnumrator(min, max))
             {
-                if (Map.current.IsBlock(delta.x, delta.y))
+                if (!Map.current.IsBlock(role.position.x + delta.x, role.position.y + delta.y))
                 {
                     result.Add(delta);
                 }
