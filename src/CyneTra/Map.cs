@@ -393,8 +393,9 @@ namespace CyneTra
 
                             // After the planned chain, further jumps whose starts lie within 5
                             // cells of the landing are appended greedily. The loop runs until none
-                            // is near, and it does not stop on cycles between islets.
-                            for (DJump jpNext = FindNearestJump(lstJump[count - 1], 5F); jpNext != null; jpNext = FindNearestJump(jpNext, 5F))
+                            // is near or the next one was taken already (a cycle between islets).
+                            HashSet<DJump> taken = new HashSet<DJump>(lstJump);
+                            for (DJump jpNext = FindNearestJump(lstJump[count - 1], 5F); jpNext != null && taken.Add(jpNext); jpNext = FindNearestJump(jpNext, 5F))
                             {
                                 isNext = true;
                                 lstTAction.Add(CreateJump(moveSpeed, (ushort)jpNext.xTo, (ushort)jpNext.zTo));

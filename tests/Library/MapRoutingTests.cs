@@ -62,5 +62,35 @@ namespace Tests.Library
             Assert.Equal(1, ((TSwitch)route[3]).mapFrom);
             agent.Destroy();
         }
+
+        [Fact]
+        public void ExtraJumpsAfterTheLandingStopAtACycleOfThreeIslets()
+        {
+            Player();
+            // map_001 again under id 91, with jump 1 (ground 1 to platform 2), then a jump to a third islet 3 and from there
+            // back to the ground next to jump 1.
+            var grid = new UT_Data.DGrid { id = 91, name = "map_001", width = 46, height = 40 };
+            var up = new UT_Data.DJump { id = 91, map = 91, xFrom = 38, zFrom = 28, xTo = 38, zTo = 34 };
+            var toThird = new UT_Data.DJump { id = 92, map = 91, xFrom = 39, zFrom = 35, xTo = 40, zTo = 36 };
+            var toGround = new UT_Data.DJump { id = 93, map = 91, xFrom = 40, zFrom = 37, xTo = 38, zTo = 29 };
+            List<UT_Config.Data> grids = UT_Config.Data.GetAll(typeof(UT_Data.DGrid)), jumps = UT_Config.Data.GetAll(typeof(UT_Data.DJump));
+            grids.Add(grid);
+            jumps.AddRange(new[] { up, toThird, toGround });
+            try
+            {
+                Map map = Map.Create(91);
+                toThird.fromID = 2; toThird.toID = 3;
+                toGround.fromID = 3; toGround.toID = 1;
+                var locate = System.Threading.Tasks.Task.Run(() => map.Locate(10f, 5f, 5f, 40f, 35f, 91, true));
+                Assert.True(locate.Wait(5000));
+                Assert.Equal(new[] { typeof(TPath), typeof(TJumpTo), typeof(TJumpTo), typeof(TJumpTo) }, locate.Result.ConvertAll(a => a.GetType()).ToArray());
+            }
+            finally
+            {
+                grids.Remove(grid);
+                jumps.RemoveAll(d => d.id > 90);
+                Map.Destroy(91);
+            }
+        }
     }
 }
