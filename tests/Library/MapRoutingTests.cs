@@ -88,7 +88,7 @@ namespace Tests.Library
             finally
             {
                 grids.Remove(grid);
-                jumps.RemoveAll(d => d.id > 90);
+                jumps.RemoveAll(d => d == up || d == toThird || d == toGround);
                 Map.Destroy(91);
             }
         }
